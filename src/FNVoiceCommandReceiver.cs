@@ -5,11 +5,11 @@ using System.Linq;
 using Android.Content;
 using Android.OS;
 using Android.Views;
-using Android.Widget;
 
 using Com.Vuzix.Sdk.Speechrecognitionservice;
 
 using IxlaRel.OpenGL.UI.Controls;
+using IxlaRel.OpenGL.Res;
 
 namespace IxlaRel.OpenGL.UI
 {
@@ -332,7 +332,7 @@ namespace IxlaRel.OpenGL.UI
 							{
 								// "Show tooltips" toggles between numbered and titled tooltips, so
 								// saying it twice switches back to titles.
-								canvas.TooltipView = canvas.TooltipView == FNTooltipView.Number ? FNTooltipView.Title : FNTooltipView.Number;
+								canvas.TooltipView = canvas.TooltipView == FNTooltipView.Number ? FNTooltipView.Text : FNTooltipView.Number;
 								canvas.Refresh(false);
 								canvas.RootControl.RefreshTooltips();
 							}

@@ -19,11 +19,7 @@ using AppKit;
 using Foundation;
 using IxlaRel.OpenGL.UI.States;
 #endif
-using IxlaRel.OpenGL.Resources;
-using IxlaRel.OpenGL.UI.Animations;
 using IxlaRel.OpenGL.UI.Settings;
-using IxlaRel.OpenGL.UI.Containers;
-using IxlaRel.OpenGL.UI.Interfaces;
 #if __ANDROID__
 using IxlaRel.OpenGL.UI.Renderers;
 #endif

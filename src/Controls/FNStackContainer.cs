@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
-using IxlaRel.OpenGL.FN;
 using IxlaRel.OpenGL.Res;
 using OpenTK.Graphics.ES11;
 

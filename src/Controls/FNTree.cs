@@ -238,7 +238,7 @@ namespace IxlaRel.OpenGL.UI.Controls
         {
             // Keys are only handled with no modifiers and at least one visible node. Anything
             // unhandled passes to the base scroll area.
-            if (input.Modifiers == FNModifierKey.None && visibleNodes.Count > 0)
+            if (input.Modifiers == FNKeyModifiers.None && visibleNodes.Count > 0)
             {
                 FNTreeNode selNode = SelectedNode;
                 switch (input.Key)
@@ -386,7 +386,7 @@ namespace IxlaRel.OpenGL.UI.Controls
 
         public override void HandleCharInput(FNCharInput input)
         {
-            if (input.Modifiers == FNModifierKey.None)
+            if (input.Modifiers == FNKeyModifiers.None)
             {
                 FNTreeNode selNode = SelectedNode;
                 if (selNode != null && selNode.Nodes.Count > 0)

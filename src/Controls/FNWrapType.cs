@@ -1,5 +1,4 @@
 using System.Xml.Serialization;
-using IxlaRel.OpenGL.UI.Animations;
 using IxlaRel.OpenGL.UI.Settings;
 
 namespace IxlaRel.OpenGL.UI.Controls

@@ -1,6 +1,4 @@
 using System.Xml.Serialization;
-using IxlaRel.OpenGL.UI.Interfaces;
-using IxlaRel.OpenGL.Resources;
 using OpenTK;
 #if __ANDROID__
 using Android.App;

@@ -1,7 +1,5 @@
 using System.Xml.Serialization;
-using IxlaRel.OpenGL.UI.States;
 using IxlaRel.OpenGL.UI.Controls;
-using IxlaRel.OpenGL.Resources;
 using OpenTK;
 #if __ANDROID__
 using Android.Graphics;

@@ -1,5 +1,4 @@
 using System.Xml.Serialization;
-using IxlaRel.OpenGL.Resources;
 
 namespace IxlaRel.OpenGL.UI.Settings
 {
