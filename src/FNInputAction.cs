@@ -1,0 +1,16 @@
+namespace IxlaRel.OpenGL.UI
+{
+    /// <summary>
+    /// What a touch or mouse input reports.
+    /// </summary>
+    public enum FNInputAction
+    {
+        None,
+        Down,
+        Move,
+        Up,
+        Cancel,
+        DoubleTap,
+        Wheel
+    }
+}

@@ -1,0 +1,21 @@
+namespace IxlaRel.OpenGL.UI
+{
+    /// <summary>
+    /// Keys the controls act on.
+    /// </summary>
+    public enum FNKeyCode
+    {
+        None,
+        Tab,
+        Enter,
+        Escape,
+        Home,
+        End,
+        PageUp,
+        PageDown,
+        Left,
+        Up,
+        Right,
+        Down
+    }
+}

@@ -1,0 +1,11 @@
+namespace IxlaRel.OpenGL.UI
+{
+    /// <summary>
+    /// Mouse buttons.
+    /// </summary>
+    public enum FNMouseButton
+    {
+        Left,
+        Right
+    }
+}

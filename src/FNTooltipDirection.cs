@@ -1,0 +1,15 @@
+namespace IxlaRel.OpenGL.UI
+{
+    /// <summary>
+    /// Which way a tooltip's title extends from its number.
+    /// </summary>
+    public enum FNTooltipDirection
+    {
+        /// <summary>
+        /// Leaves the direction as it is.
+        /// </summary>
+        Default,
+        Right,
+        Left
+    }
+}

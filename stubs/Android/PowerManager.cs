@@ -1,0 +1,60 @@
+// Stand-in for Android's Android.OS.PowerManager: only the members that FNVoiceCommandReceiver calls, for the desktop build.
+// There is no screen to wake here; the wake locks only record what was done with them.
+using System;
+
+namespace Android.OS
+{
+    public class PowerManager
+    {
+        /// <summary>
+        /// The wake lock made last, or null (lets a test see what was done with it).
+        /// </summary>
+        public WakeLock LastWakeLock { get; private set; }
+
+        /// <summary>
+        /// Makes a new, released wake lock.
+        /// </summary>
+        public WakeLock NewWakeLock(WakeLockFlags flags, string tag)
+        {
+            LastWakeLock = new WakeLock();
+            return LastWakeLock;
+        }
+
+        public class WakeLock : IDisposable
+        {
+            /// <summary>
+            /// Whether the lock is acquired and not yet released.
+            /// </summary>
+            public bool IsHeld { get; private set; }
+
+            /// <summary>
+            /// Whether Dispose was called.
+            /// </summary>
+            public bool IsDisposed { get; private set; }
+
+            /// <summary>
+            /// Holds the lock.
+            /// </summary>
+            public void Acquire()
+            {
+                IsHeld = true;
+            }
+
+            /// <summary>
+            /// Releases the lock.
+            /// </summary>
+            public void Release()
+            {
+                IsHeld = false;
+            }
+
+            /// <summary>
+            /// Marks the lock disposed.
+            /// </summary>
+            public void Dispose()
+            {
+                IsDisposed = true;
+            }
+        }
+    }
+}
