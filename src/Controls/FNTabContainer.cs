@@ -48,7 +48,8 @@ namespace IxlaRel.OpenGL.UI.Controls
         public void AddTab(FNTab tab)
         {
             tabs.Add(tab);
-            Add(tab);
+            // the tabs come before every tab's control, so that tooltips number the tabs first
+            Insert(tabs.Count - 1, tab);
             if (tab.Control != null)
             {
                 tab.Control.Visible = false;
