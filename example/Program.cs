@@ -51,7 +51,7 @@ namespace Example
                 }) { IsBackground = true }.Start();
 
                 canvas.Visible = true;
-                canvas.Run(30);
+                canvas.Run(30, 30);
             }
         }
 
