@@ -196,9 +196,8 @@ namespace IxlaRel.OpenGL.UI.Controls
             {
                 originalTitle = value.Trim();
                 multiLineTitle = originalTitle.Replace(' ', '\n');
-                // The compare uses the untrimmed value, so a title with only leading or trailing
-                // spaces still keeps a two-line variant.
-                if (multiLineTitle == value)
+                // A title without inner spaces has no two-line variant.
+                if (multiLineTitle == originalTitle)
                 {
                     multiLineTitle = null;
                 }
