@@ -23,10 +23,14 @@ namespace IxlaRel.OpenGL.UI.Controls
             Add(label);
         }
 
+        /// <summary>
+        /// Setting it sizes the badge at once, so a parent that places the badge by its width sees
+        /// the new width.
+        /// </summary>
         public string Text
         {
             get { return label.Text; }
-            set { if (value != label.Text) { label.Text = value; SetNeedsRefresh(); } }
+            set { if (value != label.Text) { label.Text = value; SetNeedsRefresh(); Refresh(); } }
         }
 
         public override void Refresh(bool force = false)
