@@ -288,11 +288,12 @@ namespace IxlaRel.OpenGL.UI
         /// <summary>
         /// Sends a touch to the topmost control under it (Down) or to the control that took the
         /// touch (any other action), in that control's coordinates, and to its gesture recognizers.
+        /// A disabled control gets no touch.
         /// </summary>
         public void HandleTouchInput(FNTouchInput input)
         {
             var target = input.Action == FNInputAction.Down ? HitTest(input.Location) : TouchControl;
-            if (target == null) return;
+            if (target == null || !target.Enabled) return;
             var origin = CanvasLocation(target);
             var locations = new Point[input.NumTouches];
             for (var ii = 0; ii < locations.Length; ii++)
