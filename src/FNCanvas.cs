@@ -32,6 +32,7 @@ namespace IxlaRel.OpenGL.UI
         protected double lastClickTime = double.MinValue;
         protected bool leftButtonDown, rightButtonDown;
         protected FNControl mouseControl;
+        protected FNControl lastClickControl;
 
         public FNCanvas(int width, int height, string title) : base(width, height, title)
         {
@@ -287,12 +288,14 @@ namespace IxlaRel.OpenGL.UI
 
         /// <summary>
         /// Sends a touch to the topmost control under it (Down) or to the control that took the
-        /// touch (any other action), in that control's coordinates, and to its gesture recognizers.
+        /// touch (any other action), in that control's coordinates, and to its gesture recognizers;
+        /// none when that control is disabled.
         /// </summary>
         public void HandleTouchInput(FNTouchInput input)
         {
             var target = input.Action == FNInputAction.Down ? HitTest(input.Location) : TouchControl;
-            if (target == null) return;
+            // a disabled control takes no touch
+            if (target == null || !target.Enabled) return;
             var origin = CanvasLocation(target);
             var locations = new Point[input.NumTouches];
             for (var ii = 0; ii < locations.Length; ii++)
@@ -369,7 +372,8 @@ namespace IxlaRel.OpenGL.UI
             {
                 leftButtonDown = true;
                 HandleTouchInput(new FNTouchInput(FNInputAction.Down, location));
-                if (time - lastClickTime <= DoubleTapTime)
+                // only a second click on the control that took the first is a double tap
+                if (time - lastClickTime <= DoubleTapTime && TouchControl == lastClickControl)
                 {
                     HandleTouchInput(new FNTouchInput(FNInputAction.DoubleTap, location));
                     lastClickTime = double.MinValue;
@@ -377,6 +381,7 @@ namespace IxlaRel.OpenGL.UI
                 else
                 {
                     lastClickTime = time;
+                    lastClickControl = TouchControl;
                 }
             }
             else if (e.Button == MouseButton.Right)
