@@ -1774,6 +1774,8 @@ namespace IxlaRel.OpenGL.UI.Controls
 				// Touching is cleared on every Up, even when touch is disabled, so the canvas
 				// never keeps a stale TouchControl.
 				Touching = false;
+				// A double tap released outside or after a drag must not swallow the next tap.
+				ignoreTap = false;
 				break;
 			case FNInputAction.DoubleTap:
 				if (doubleTapTimer != null)
