@@ -32,6 +32,7 @@ namespace IxlaRel.OpenGL.UI
         protected double lastClickTime = double.MinValue;
         protected bool leftButtonDown, rightButtonDown;
         protected FNControl mouseControl;
+        protected FNControl lastClickControl;
 
         public FNCanvas(int width, int height, string title) : base(width, height, title)
         {
@@ -370,7 +371,8 @@ namespace IxlaRel.OpenGL.UI
             {
                 leftButtonDown = true;
                 HandleTouchInput(new FNTouchInput(FNInputAction.Down, location));
-                if (time - lastClickTime <= DoubleTapTime)
+                // only a second click on the control that took the first is a double tap
+                if (time - lastClickTime <= DoubleTapTime && TouchControl == lastClickControl)
                 {
                     HandleTouchInput(new FNTouchInput(FNInputAction.DoubleTap, location));
                     lastClickTime = double.MinValue;
@@ -378,6 +380,7 @@ namespace IxlaRel.OpenGL.UI
                 else
                 {
                     lastClickTime = time;
+                    lastClickControl = TouchControl;
                 }
             }
             else if (e.Button == MouseButton.Right)
