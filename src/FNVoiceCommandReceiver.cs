@@ -496,7 +496,7 @@ namespace IxlaRel.OpenGL.UI
 				if (verbose)
 					FNLogger.Debug("+FNVoiceCommandReceiver.Add: {0}", rootControl.Name);
 
-				FNVoiceCommandList voiceCommands = GetVoiceCommands(rootControl, rootControl);
+				FNVoiceCommandList voiceCommands = GetVoiceCommands(rootControl, rootControl, new FNVoiceCommandList());
 				int first;
 				FNVoiceCommandList existingCommands = GetExistingCommands(rootControl, out first, true);
 
@@ -768,17 +768,14 @@ namespace IxlaRel.OpenGL.UI
 
 
 		#region Private - Methods
-		private FNVoiceCommandList GetVoiceCommands(FNControl rootControl, FNControl control)
+		private FNVoiceCommandList GetVoiceCommands(FNControl rootControl, FNControl control, FNVoiceCommandList voiceCommands)
 		{
-			FNVoiceCommandList voiceCommands = new FNVoiceCommandList();
-
 			if (control.Visible)
 			{
 				if (control.ShowTooltip)
 				{
-					// This only looks within the list being built for this one control, so it
-					// always succeeds for a fresh list. Duplicates across controls are not
-					// filtered here.
+					// The list being built holds the whole root's commands so far, so a title
+					// already taken by an earlier control is not registered again.
 					if (voiceCommands.Find((c) => c.Command == control.Tooltip.Title) == null)
 					{
 						string number;
@@ -808,7 +805,7 @@ namespace IxlaRel.OpenGL.UI
 					}
 				}
 				foreach (FNControl childControl in control.Controls)
-					voiceCommands.AddRange(GetVoiceCommands(rootControl, childControl));
+					GetVoiceCommands(rootControl, childControl, voiceCommands);
 			}
 
 			return voiceCommands;
