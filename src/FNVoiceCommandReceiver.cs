@@ -681,42 +681,42 @@ namespace IxlaRel.OpenGL.UI
 					{
 						FNLogger.Error("VCR EXCEPTION: DeletePhrase for okay\n{0}", ex.Message);
 					}
-					// Each Insert at index 0 pushes the earlier ones down, so the list ends up
-					// starting with move-right and ending the eight with go-down. These are the
-					// same objects that were removed, and DisableVoiceCommands already marked them
-					// disabled.
-					commands.Insert(0, goDownCommand);
-					commands.Insert(0, goUpCommand);
-					commands.Insert(0, goLeftCommand);
-					commands.Insert(0, goRightCommand);
-					commands.Insert(0, moveDownCommand);
-					commands.Insert(0, moveUpCommand);
-					commands.Insert(0, moveLeftCommand);
-					commands.Insert(0, moveRightCommand);
-					if (savedOkCommand != null)
-					{
-						int tag = -1;
-						for (int index = 0; index < commands.Count; index++)
-						{
-							// The saved OK command goes back in front of the first command of its
-							// own root. If that root has no commands left, the command is dropped.
-							if (commands[index].RootControl == savedOkCommand.RootControl)
-							{
-								tag = index;
-								break;
-							}
-						}
-						if (tag != -1)
-						{
-							commands.Insert(tag, savedOkCommand);
-						}
-						savedOkCommand = null;
-					}
-					// Only commands that are marked disabled are inserted again, so calling this
-					// on the whole list restores just the phrases that were removed.
-					EnableVoiceCommands(commands);
-					DumpCommandsShort("RemoveKeyboardCommands end");
 				}
+				// Each Insert at index 0 pushes the earlier ones down, so the list ends up
+				// starting with move-right and ending the eight with go-down. These are the
+				// same objects that were removed, and DisableVoiceCommands already marked them
+				// disabled.
+				commands.Insert(0, goDownCommand);
+				commands.Insert(0, goUpCommand);
+				commands.Insert(0, goLeftCommand);
+				commands.Insert(0, goRightCommand);
+				commands.Insert(0, moveDownCommand);
+				commands.Insert(0, moveUpCommand);
+				commands.Insert(0, moveLeftCommand);
+				commands.Insert(0, moveRightCommand);
+				if (savedOkCommand != null)
+				{
+					int tag = -1;
+					for (int index = 0; index < commands.Count; index++)
+					{
+						// The saved OK command goes back in front of the first command of its
+						// own root. If that root has no commands left, the command is dropped.
+						if (commands[index].RootControl == savedOkCommand.RootControl)
+						{
+							tag = index;
+							break;
+						}
+					}
+					if (tag != -1)
+					{
+						commands.Insert(tag, savedOkCommand);
+					}
+					savedOkCommand = null;
+				}
+				// Only commands that are marked disabled are inserted again, so calling this
+				// on the whole list restores just the phrases that were removed.
+				EnableVoiceCommands(commands);
+				DumpCommandsShort("RemoveKeyboardCommands end");
 			}
 		}
 
