@@ -207,6 +207,8 @@ namespace IxlaRel.OpenGL.UI
 
 				if (value != activity)
 				{
+					// a scroll of the old activity's timer ends with it
+					StopScrolling();
 					// unregister from receiving voice commands
 					if (activity != null && registered)
 						activity.UnregisterReceiver(this);
@@ -1063,16 +1065,15 @@ namespace IxlaRel.OpenGL.UI
 			scrollKeyCode = keyCode;
 			// The first step is sent at once, and the timer then repeats it every ScrollInterval.
 			HandleScrollTimer(this, EventArgs.Empty);
-			// scrollTimer exists only after an activity has been set, so calling this earlier
-			// throws.
-			scrollTimer.Start();
+			// scrollTimer exists only after an activity has been set, so before then only the
+			// first step is sent.
+			if (scrollTimer != null)
+				scrollTimer.Start();
 		}
 
 		public void StopScrolling()
 		{
-			// StopScrolling only stops the timer while there is an activity and IsActive is true.
-			// When either is false, a running scroll keeps going.
-			if (activity != null && IsActive && scrollTimer.Enabled)
+			if (scrollTimer != null && scrollTimer.Enabled)
 				scrollTimer.Stop();
 		}
 
