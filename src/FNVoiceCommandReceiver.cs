@@ -207,6 +207,8 @@ namespace IxlaRel.OpenGL.UI
 
 				if (value != activity)
 				{
+					// a scroll of the old activity's timer ends with it
+					StopScrolling();
 					// unregister from receiving voice commands
 					if (activity != null && registered)
 						activity.UnregisterReceiver(this);
@@ -496,7 +498,7 @@ namespace IxlaRel.OpenGL.UI
 				if (verbose)
 					FNLogger.Debug("+FNVoiceCommandReceiver.Add: {0}", rootControl.Name);
 
-				FNVoiceCommandList voiceCommands = GetVoiceCommands(rootControl, rootControl);
+				FNVoiceCommandList voiceCommands = GetVoiceCommands(rootControl, rootControl, new FNVoiceCommandList());
 				int first;
 				FNVoiceCommandList existingCommands = GetExistingCommands(rootControl, out first, true);
 
@@ -681,42 +683,42 @@ namespace IxlaRel.OpenGL.UI
 					{
 						FNLogger.Error("VCR EXCEPTION: DeletePhrase for okay\n{0}", ex.Message);
 					}
-					// Each Insert at index 0 pushes the earlier ones down, so the list ends up
-					// starting with move-right and ending the eight with go-down. These are the
-					// same objects that were removed, and DisableVoiceCommands already marked them
-					// disabled.
-					commands.Insert(0, goDownCommand);
-					commands.Insert(0, goUpCommand);
-					commands.Insert(0, goLeftCommand);
-					commands.Insert(0, goRightCommand);
-					commands.Insert(0, moveDownCommand);
-					commands.Insert(0, moveUpCommand);
-					commands.Insert(0, moveLeftCommand);
-					commands.Insert(0, moveRightCommand);
-					if (savedOkCommand != null)
-					{
-						int tag = -1;
-						for (int index = 0; index < commands.Count; index++)
-						{
-							// The saved OK command goes back in front of the first command of its
-							// own root. If that root has no commands left, the command is dropped.
-							if (commands[index].RootControl == savedOkCommand.RootControl)
-							{
-								tag = index;
-								break;
-							}
-						}
-						if (tag != -1)
-						{
-							commands.Insert(tag, savedOkCommand);
-						}
-						savedOkCommand = null;
-					}
-					// Only commands that are marked disabled are inserted again, so calling this
-					// on the whole list restores just the phrases that were removed.
-					EnableVoiceCommands(commands);
-					DumpCommandsShort("RemoveKeyboardCommands end");
 				}
+				// Each Insert at index 0 pushes the earlier ones down, so the list ends up
+				// starting with move-right and ending the eight with go-down. These are the
+				// same objects that were removed, and DisableVoiceCommands already marked them
+				// disabled.
+				commands.Insert(0, goDownCommand);
+				commands.Insert(0, goUpCommand);
+				commands.Insert(0, goLeftCommand);
+				commands.Insert(0, goRightCommand);
+				commands.Insert(0, moveDownCommand);
+				commands.Insert(0, moveUpCommand);
+				commands.Insert(0, moveLeftCommand);
+				commands.Insert(0, moveRightCommand);
+				if (savedOkCommand != null)
+				{
+					int tag = -1;
+					for (int index = 0; index < commands.Count; index++)
+					{
+						// The saved OK command goes back in front of the first command of its
+						// own root. If that root has no commands left, the command is dropped.
+						if (commands[index].RootControl == savedOkCommand.RootControl)
+						{
+							tag = index;
+							break;
+						}
+					}
+					if (tag != -1)
+					{
+						commands.Insert(tag, savedOkCommand);
+					}
+					savedOkCommand = null;
+				}
+				// Only commands that are marked disabled are inserted again, so calling this
+				// on the whole list restores just the phrases that were removed.
+				EnableVoiceCommands(commands);
+				DumpCommandsShort("RemoveKeyboardCommands end");
 			}
 		}
 
@@ -768,17 +770,14 @@ namespace IxlaRel.OpenGL.UI
 
 
 		#region Private - Methods
-		private FNVoiceCommandList GetVoiceCommands(FNControl rootControl, FNControl control)
+		private FNVoiceCommandList GetVoiceCommands(FNControl rootControl, FNControl control, FNVoiceCommandList voiceCommands)
 		{
-			FNVoiceCommandList voiceCommands = new FNVoiceCommandList();
-
 			if (control.Visible)
 			{
 				if (control.ShowTooltip)
 				{
-					// This only looks within the list being built for this one control, so it
-					// always succeeds for a fresh list. Duplicates across controls are not
-					// filtered here.
+					// The list being built holds the whole root's commands so far, so a title
+					// already taken by an earlier control is not registered again.
 					if (voiceCommands.Find((c) => c.Command == control.Tooltip.Title) == null)
 					{
 						string number;
@@ -808,7 +807,7 @@ namespace IxlaRel.OpenGL.UI
 					}
 				}
 				foreach (FNControl childControl in control.Controls)
-					voiceCommands.AddRange(GetVoiceCommands(rootControl, childControl));
+					GetVoiceCommands(rootControl, childControl, voiceCommands);
 			}
 
 			return voiceCommands;
@@ -1066,16 +1065,15 @@ namespace IxlaRel.OpenGL.UI
 			scrollKeyCode = keyCode;
 			// The first step is sent at once, and the timer then repeats it every ScrollInterval.
 			HandleScrollTimer(this, EventArgs.Empty);
-			// scrollTimer exists only after an activity has been set, so calling this earlier
-			// throws.
-			scrollTimer.Start();
+			// scrollTimer exists only after an activity has been set, so before then only the
+			// first step is sent.
+			if (scrollTimer != null)
+				scrollTimer.Start();
 		}
 
 		public void StopScrolling()
 		{
-			// StopScrolling only stops the timer while there is an activity and IsActive is true.
-			// When either is false, a running scroll keeps going.
-			if (activity != null && IsActive && scrollTimer.Enabled)
+			if (scrollTimer != null && scrollTimer.Enabled)
 				scrollTimer.Stop();
 		}
 
