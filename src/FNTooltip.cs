@@ -25,7 +25,7 @@ namespace IxlaRel.OpenGL.UI
         // members
         private FNControl control;
         private string title = "";
-        private string displayTitle = "";
+        private string displayTitle;
         private int number;
         
         // properties
@@ -295,14 +295,11 @@ namespace IxlaRel.OpenGL.UI
             get { return displayTitle ?? title; }
             set
             {
-                // An empty string is stored as null so the getter falls back to the title;
-                // clearing it does not restore the title text in the label.
+                // An empty string is stored as null so the getter falls back to the title, and
+                // clearing it shows the title again in the label.
                 displayTitle = String.IsNullOrEmpty(value) ? null : value;
-                if (!String.IsNullOrEmpty(displayTitle))
-                {
-                    TitleLabel.Text = displayTitle.ToUpper();
-                    control.SetNeedsRefresh();
-                }
+                TitleLabel.Text = DisplayTitle.ToUpper();
+                control.SetNeedsRefresh();
             }
         }
 
