@@ -2475,7 +2475,7 @@ namespace IxlaRel.OpenGL.UI.Controls
 					// Tooltips inside a scroll area or list are clipped to its height from its
 					// canvas location. The scissor is restored at the end.
 					var loc = canvas.CanvasLocation(this);
-					drawState.Scissor = Rectangle.Intersect(drawState.Scissor, new Rectangle(loc.X, loc.Y, drawState.Scissor.Width, Height));
+					drawState.Scissor = Rectangle.Intersect(drawState.Scissor, new Rectangle(drawState.Scissor.X, loc.Y, drawState.Scissor.Width, Height));
 				}
 			}
 			
