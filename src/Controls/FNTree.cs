@@ -141,6 +141,8 @@ namespace IxlaRel.OpenGL.UI.Controls
                 {
                     // Each row stretches to the content's right edge minus its own indent.
                     rows[i].Width = contentSize.Width - rows[i].X;
+                    // laid out now, so the expand buttons and checkboxes it hides are not numbered below
+                    rows[i].Refresh();
                 }
 
                 // set extra rows invisible
