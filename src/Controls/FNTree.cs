@@ -336,7 +336,7 @@ namespace IxlaRel.OpenGL.UI.Controls
                         }
                         else if (selNode.Expanded)
                         {
-                            selNode.Expanded = false;
+                            ToggleExpanded(selNode);
                         }
                         else if (selNode.Owner != rootNode)
                         {
@@ -355,21 +355,15 @@ namespace IxlaRel.OpenGL.UI.Controls
                         {
                             if (selNode.Expanded)
                             {
-                                SelectedNode = selNode.Nodes[0];
+                                FNTreeNode child = selNode.Nodes.Find(n => n.Visible);
+                                if (child != null)
+                                {
+                                    SelectedNode = child;
+                                }
                             }
                             else
                             {
-                                // Expanding goes through the row handler so that the cancelable
-                                // events fire. This only works when the node is currently bound to
-                                // a pool row.
-                                foreach (FNTreeRow row in rows)
-                                {
-                                    if (row.Node == selNode)
-                                    {
-                                        HandleExpandButtonTapped(row, EventArgs.Empty);
-                                        break;
-                                    }
-                                }
+                                ToggleExpanded(selNode);
                             }
                         }
                         ShowSelectedNode();
@@ -395,25 +389,15 @@ namespace IxlaRel.OpenGL.UI.Controls
                     {
                         if (selNode.Collapsed)
                         {
-                            foreach (FNTreeRow row in rows)
-                            {
-                                if (row.Node == selNode)
-                                {
-                                    HandleExpandButtonTapped(row, EventArgs.Empty);
-                                    break;
-                                }
-                            }
+                            ToggleExpanded(selNode);
                         }
                         input.Handled = true;
                     }
                     else if (input.Chr == '-')
                     {
-                        // Collapsing with '-' sets the flag directly, so the collapse events do
-                        // not fire here, unlike '+'.
                         if (selNode.Expanded)
                         {
-                            selNode.Expanded = false;
-                            SetNeedsRefresh();
+                            ToggleExpanded(selNode);
                         }
                         input.Handled = true;
                     }
@@ -578,8 +562,7 @@ namespace IxlaRel.OpenGL.UI.Controls
         }
 
         /// <summary>
-        /// Computes the frame from the tree structure, not from visibleNodes. Invisible siblings
-        /// are still counted in the height.
+        /// Computes the frame from the tree structure, not from visibleNodes.
         /// </summary>
         private Rectangle GetNodeFrame(FNTreeNode node)
         {
@@ -612,7 +595,10 @@ namespace IxlaRel.OpenGL.UI.Controls
                 {
                     break;
                 }
-                nodeY += GetNodeHeight(nodes[i]);
+                if (nodes[i].Visible)
+                {
+                    nodeY += GetNodeHeight(nodes[i]);
+                }
             }
 
             return nodeY;
@@ -630,7 +616,10 @@ namespace IxlaRel.OpenGL.UI.Controls
             {
                 foreach (FNTreeNode child in node.Nodes)
                 {
-                    nodeHeight += GetNodeHeight(child);
+                    if (child.Visible)
+                    {
+                        nodeHeight += GetNodeHeight(child);
+                    }
                 }
             }
 
@@ -708,16 +697,23 @@ namespace IxlaRel.OpenGL.UI.Controls
 
         #region Event handlers
 
+        internal void HandleExpandButtonTapped(object sender, EventArgs e)
+        {
+            FNTreeRow row = sender as FNTreeRow;
+            if (row != null)
+            {
+                ToggleExpanded(row.Node);
+            }
+        }
+
         /// <summary>
         /// Toggles expansion unless canceled. Refresh runs before the After event so handlers see
         /// the new layout.
         /// </summary>
-        internal void HandleExpandButtonTapped(object sender, EventArgs e)
+        private void ToggleExpanded(FNTreeNode node)
         {
-            FNTreeRow row = sender as FNTreeRow;
-            if (row != null && row.Node != null)
+            if (node != null)
             {
-                FNTreeNode node = row.Node;
                 bool cancelEvent = false;
 
                 if (node.Expanded)
