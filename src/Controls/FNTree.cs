@@ -509,6 +509,7 @@ namespace IxlaRel.OpenGL.UI.Controls
                 {
                     node.Expanded = true;
                 }
+                Refresh(true);
                 ScrollTo(selectedNode);
                 SetNeedsRefresh();
             }
