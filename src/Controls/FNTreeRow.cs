@@ -28,6 +28,7 @@ namespace IxlaRel.OpenGL.UI.Controls
             Add(expandButton);
 
             iconImage = new FNImage(canvas, "iconImage");
+            iconImage.TouchEnabled = false;
             Add(iconImage);
 
             checkbox = new FNCheckbox(canvas, "checkbox", null, FNCheckboxType.Check);
@@ -35,6 +36,7 @@ namespace IxlaRel.OpenGL.UI.Controls
             Add(checkbox);
 
             textLabel = FNUtils.CreateLabel(canvas, "textLabel");
+            textLabel.TouchEnabled = false;
             Add(textLabel);
 
             Height = FNTree.DefaultHeight;
