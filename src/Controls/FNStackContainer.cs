@@ -168,6 +168,7 @@ namespace IxlaRel.OpenGL.UI.Controls
 		void SetTitleBarFrame()
 		{
 			titleBar.Frame = GetTitleBarFrame(Top);
+			// An animated switch to a screen without a title bar hides the bar at its end.
 		}
 
 		Point GetTitleLabelLocation(Rectangle titleLabelFrame, FNLabel titleLabel, string title)
@@ -518,7 +519,7 @@ namespace IxlaRel.OpenGL.UI.Controls
 					newFrame.Location = GetTitleLabelLocation(titleLabelFrame, newTitleLabel, title);
 					newFrame.Size = newTitleLabel.Size;
 					oldFrame = newFrame;
-					oldFrame.X = -titleLabel.Width;
+					oldFrame.X = -newTitleLabel.Width;
 					canvas.Animate(new FNControlAnimation(DefaultAnimationTime, newTitleLabel, FNAnimationFlags.Show, null, oldFrame, newFrame));
 
 					newFrame = titleLabel.Frame;
@@ -583,9 +584,8 @@ namespace IxlaRel.OpenGL.UI.Controls
 
 				FNControl control = Top;
 				StartPushPop();
-				// Frames the root as if it always has a title bar, whatever its NoTitleBar
-				// setting.
-				control.Frame = new Rectangle(0, titleBar.Height, Width, Height - titleBar.Height);
+				SetTitleBarFrame();
+				SetControlFrame(control);
 				control.Visible = true;
 				control.HasFocus = true;
 				titleLabel.Text = capitalizeTitle ? control.ContainerInfo.Title.ToUpper() : control.ContainerInfo.Title;
@@ -785,8 +785,8 @@ namespace IxlaRel.OpenGL.UI.Controls
 		}
 
 		/// <summary>
-		/// With no handler the back button always pops; with one, popping depends on the Cancel
-		/// value the handler sets.
+		/// With no handler the back button always pops; with one, it pops unless the handler sets
+		/// Cancel.
 		/// </summary>
 		void HandleBackButtonTapped(object sender, System.EventArgs e)
 		{
@@ -794,7 +794,7 @@ namespace IxlaRel.OpenGL.UI.Controls
 			{
 				FNBackButtonTappedEventArgs ea = new FNBackButtonTappedEventArgs();
 				BackButtonTapped(this, ea);
-				if (ea.Cancel)
+				if (!ea.Cancel)
 					Pop();
 			}
 			else
@@ -887,6 +887,8 @@ namespace IxlaRel.OpenGL.UI.Controls
 
 				foreach (FNControl control2 in control.ContainerInfo.LeftControls)
 				{
+					if (!control2.Visible)
+						continue;
 					control2.Tooltip.Number = next++;
 					if (control2.ShowTooltip && string.IsNullOrEmpty(control2.Tooltip.Title))
 					{
@@ -903,6 +905,8 @@ namespace IxlaRel.OpenGL.UI.Controls
 				for (int i = control.ContainerInfo.RightControls.Count - 1; i >= 0; --i)
 				{
 					FNControl control2 = control.ContainerInfo.RightControls[i];
+					if (!control2.Visible)
+						continue;
 					control2.Tooltip.Number = next++;
 					if (control2.ShowTooltip && string.IsNullOrEmpty(control2.Tooltip.Title))
 					{
