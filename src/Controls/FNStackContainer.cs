@@ -169,6 +169,7 @@ namespace IxlaRel.OpenGL.UI.Controls
 		{
 			titleBar.Frame = GetTitleBarFrame(Top);
 			// An animated switch to a screen without a title bar hides the bar at its end.
+			titleBar.Visible = true;
 		}
 
 		Point GetTitleLabelLocation(Rectangle titleLabelFrame, FNLabel titleLabel, string title)
