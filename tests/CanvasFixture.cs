@@ -61,6 +61,8 @@ namespace IxlaRel.OpenGL.UI.Tests
         {
             Canvas.Invoke(new Action(() =>
             {
+                // animations and timers left by another test run out before its controls go
+                Canvas.AdvanceFrame(10);
                 var root = Canvas.RootControl;
                 while (root.Controls.Count > 0)
                 {
@@ -71,8 +73,6 @@ namespace IxlaRel.OpenGL.UI.Tests
                 Canvas.ModalControl = null;
                 Canvas.FocusControl = null;
                 Canvas.TooltipView = FNTooltipView.None;
-                // let animations and timers left by another test run out
-                Canvas.AdvanceFrame(10);
                 body();
             }));
         }
