@@ -161,19 +161,19 @@ namespace IxlaRel.OpenGL.UI
                 // Half the width is pushed to each side of the center line; a width of 10 gives 5
                 // on either side.
                 float halfWdth = width / 2;
+                // unit direction, taken before either cap moves a point
+                PointF unit = new PointF((p2.X - p1.X) / length, (p2.Y - p1.Y) / length);
                 if (startCap == FNLineCap.Square)
                 {
-                    // Moves the start point back along the line direction by half the width; p2 is
-                    // still the original end point here.
-                    p1.X -= ((p2.X - p1.X) / length) * halfWdth;
-                    p1.Y -= ((p2.Y - p1.Y) / length) * halfWdth;
+                    // Moves the start point back along the line direction by half the width.
+                    p1.X -= unit.X * halfWdth;
+                    p1.Y -= unit.Y * halfWdth;
                 }
                 if (endCap == FNLineCap.Square)
                 {
-                    // This uses the already moved p1, but the unit direction is unchanged, so the
-                    // end is pushed out by exactly half the width.
-                    p2.X += ((p2.X - p1.X) / length) * halfWdth;
-                    p2.Y += ((p2.Y - p1.Y) / length) * halfWdth;
+                    // The end is pushed out by exactly half the width.
+                    p2.X += unit.X * halfWdth;
+                    p2.Y += unit.Y * halfWdth;
                 }
 
                 // get elements of normalized normal and multiply by halfWidth
