@@ -182,6 +182,8 @@ namespace IxlaRel.OpenGL.UI
         {
             base.OnContextSet(e);
             FNShader.Recontext();
+            // bitmaps that no live control shows now, such as other spinner frames or cached fonts' glyphs
+            FNBitmap.RecontextAll();
             FNControl.RecontextAll();
             IsDirty = true;
         }

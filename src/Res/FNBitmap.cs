@@ -11,8 +11,15 @@ namespace IxlaRel.OpenGL.Res
     /// </summary>
     public class FNBitmap
     {
+        /// <summary>
+        /// Counts the times the GL context was made again; a texture made in an earlier context is
+        /// made and uploaded again at its next draw.
+        /// </summary>
+        protected static int contextVersion;
+
         protected Bitmap bitmap;
         protected int texture;
+        protected int textureContextVersion;
         protected bool needsUpload = true;
 
         public FNBitmap(Bitmap bitmap)
@@ -67,13 +74,23 @@ namespace IxlaRel.OpenGL.Res
         }
 
         /// <summary>
+        /// Forgets the textures of every bitmap, whether or not a live control shows it, after the
+        /// GL context is made again.
+        /// </summary>
+        internal static void RecontextAll()
+        {
+            contextVersion++;
+        }
+
+        /// <summary>
         /// Binds the texture, uploading the pixels first when needed.
         /// </summary>
         internal void Bind()
         {
-            if (texture == 0)
+            if (texture == 0 || textureContextVersion != contextVersion)
             {
                 texture = GL.GenTexture();
+                textureContextVersion = contextVersion;
                 needsUpload = true;
             }
             GL.BindTexture(TextureTarget.Texture2D, texture);
