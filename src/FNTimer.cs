@@ -42,7 +42,8 @@ namespace IxlaRel.OpenGL.UI
                 // a tick handler may have stopped a timer that is still in the copy
                 if (!timer.enabled) continue;
                 timer.elapsed += seconds;
-                if (timer.elapsed + 1e-9 >= timer.interval)
+                // an interval given as a float, such as 0.1f, lies a little above its double value
+                if (timer.elapsed + 1e-6 >= timer.interval)
                 {
                     if (timer.periodic) timer.elapsed = 0; else timer.Stop();
                     timer.tickHandler?.Invoke(timer, EventArgs.Empty);
