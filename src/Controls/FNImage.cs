@@ -66,7 +66,13 @@ namespace IxlaRel.OpenGL.UI.Controls
         public void Fill()
         {
             if (image != null && image.Width > 0 && image.Height > 0)
-                Zoom = Math.Max((float)Width / image.Width, (float)Height / image.Height);
+            {
+                var fill = Math.Max((float)Width / image.Width, (float)Height / image.Height);
+                // a small image may need more than MaxZoom, a large one less than MinZoom
+                MaxZoom = Math.Max(MaxZoom, fill);
+                MinZoom = Math.Min(MinZoom, fill);
+                Zoom = fill;
+            }
         }
 
         public override void AfterResize()
