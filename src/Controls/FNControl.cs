@@ -723,6 +723,7 @@ namespace IxlaRel.OpenGL.UI.Controls
         {
             background.SetCornerRadii(topLeftCornerRadius, topRightCornerRadius,
                 bottomRightCornerRadius, bottomLeftCornerRadius);
+            SetNeedsRefresh();
         }
 
 		/// <summary>
