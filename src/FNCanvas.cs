@@ -183,7 +183,7 @@ namespace IxlaRel.OpenGL.UI
         {
             base.OnContextSet(e);
             FNShader.Recontext();
-            // bitmaps that no live control shows now, such as other spinner frames or cached fonts' glyphs
+            // every bitmap and glyph atlas, shown by a live control or not, is uploaded again
             FNBitmap.RecontextAll();
             FNControl.RecontextAll();
             IsDirty = true;

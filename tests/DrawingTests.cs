@@ -105,6 +105,13 @@ namespace IxlaRel.OpenGL.UI.Tests
                 parent.SetCornerRadii(20, 0, 0, 0);
                 Assert.True(canvas.Render());
                 Assert.Equal(Black, fixture.Pixel(51, 51));
+                var late = new FNControl(canvas, "late", new Rectangle(0, 0, 10, 10), Color.Lime);
+                canvas.RootControl.Add(late);
+                Assert.True(canvas.Render()); // a control added shows at the next frame
+                Assert.Equal(Lime, fixture.Pixel(5, 5));
+                canvas.RootControl.Remove(late);
+                Assert.True(canvas.Render()); // and one removed goes
+                Assert.Equal(Black, fixture.Pixel(5, 5));
                 parent.Visible = false;
                 Assert.Equal(Black, fixture.Draw(95, 95));
                 canvas.Render();

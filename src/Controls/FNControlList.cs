@@ -4,8 +4,8 @@ namespace IxlaRel.OpenGL.UI.Controls
 {
     /// <summary>
     /// Typed list of controls. A list made with an owner is the owner's list of children: adding
-    /// a control makes the owner its Parent, removing it clears the Parent. A list without an owner
-    /// leaves Parent alone.
+    /// a control makes the owner its Parent, removing it clears the Parent, and either is drawn at
+    /// the next frame. A list without an owner leaves Parent alone.
     /// </summary>
     public class FNControlList : List<FNControl>
     {
@@ -23,19 +23,19 @@ namespace IxlaRel.OpenGL.UI.Controls
         public new void Add(FNControl control)
         {
             base.Add(control);
-            if (owner != null) control.Parent = owner;
+            Adopt(control);
         }
 
         public new void Insert(int index, FNControl control)
         {
             base.Insert(index, control);
-            if (owner != null) control.Parent = owner;
+            Adopt(control);
         }
 
         public new bool Remove(FNControl control)
         {
             var removed = base.Remove(control);
-            if (removed && owner != null && control.Parent == owner) control.Parent = null;
+            if (removed) Release(control);
             return removed;
         }
 
@@ -43,13 +43,27 @@ namespace IxlaRel.OpenGL.UI.Controls
         {
             var control = this[index];
             base.RemoveAt(index);
-            if (owner != null && control.Parent == owner) control.Parent = null;
+            Release(control);
         }
 
         public new void Clear()
         {
-            if (owner != null) foreach (var control in this) if (control.Parent == owner) control.Parent = null;
+            foreach (var control in this) Release(control);
             base.Clear();
+        }
+
+        private void Adopt(FNControl control)
+        {
+            if (owner == null) return;
+            control.Parent = owner;
+            control.SetNeedsRefresh();
+        }
+
+        private void Release(FNControl control)
+        {
+            if (owner == null || control.Parent != owner) return;
+            control.Parent = null;
+            if (owner.Canvas != null) owner.Canvas.IsDirty = true;
         }
 
         /// <summary>

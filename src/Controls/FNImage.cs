@@ -81,11 +81,6 @@ namespace IxlaRel.OpenGL.UI.Controls
             base.AfterResize();
         }
 
-        protected override void Recontext()
-        {
-            image?.Recontext();
-        }
-
         public override void DrawUnder(FNDrawState drawState)
         {
             base.DrawUnder(drawState);

@@ -105,11 +105,6 @@ namespace IxlaRel.OpenGL.UI.Controls
             base.AfterResize();
         }
 
-        protected override void Recontext()
-        {
-            font.Atlas.Recontext();
-        }
-
         public override void DrawUnder(FNDrawState drawState)
         {
             base.DrawUnder(drawState);

@@ -65,15 +65,6 @@ namespace IxlaRel.OpenGL.Res
         }
 
         /// <summary>
-        /// Forgets the texture of a context that no longer exists; the next draw uploads again.
-        /// </summary>
-        internal void Recontext()
-        {
-            texture = 0;
-            needsUpload = true;
-        }
-
-        /// <summary>
         /// Forgets the textures of every bitmap, whether or not a live control shows it, after the
         /// GL context is made again.
         /// </summary>
