@@ -19,7 +19,6 @@ namespace IxlaRel.OpenGL.UI.Controls
         {
             label = FNUtils.CreateLabel(canvas, name + "Label", text, DefaultFontSize, true);
             label.TextColor = DefaultTextColor;
-            label.TouchEnabled = false;
             Add(label);
         }
 

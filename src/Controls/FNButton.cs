@@ -32,7 +32,6 @@ namespace IxlaRel.OpenGL.UI.Controls
         {
             CanFocus = true;
             titleLabel = new FNLabel(canvas, name + "TitleLabel", title) { Alignment = FNTextAlignment.MiddleCenter };
-            titleLabel.TouchEnabled = false;
             Add(titleLabel);
             var size = titleLabel.Font.StringSize(title);
             Size = new Size(size.Width + FNCanvas.Scale(16), size.Height + FNCanvas.Scale(12));

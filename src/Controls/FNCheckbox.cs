@@ -32,7 +32,6 @@ namespace IxlaRel.OpenGL.UI.Controls
             if (!string.IsNullOrEmpty(title))
             {
                 titleLabel = FNUtils.CreateLabel(canvas, name + "TitleLabel", title);
-                titleLabel.TouchEnabled = false;
                 titleLabel.Location = new Point(DefaultBoxSize + FNCanvas.Scale(6), (DefaultBoxSize - titleLabel.Height) / 2);
                 Add(titleLabel);
                 width = titleLabel.Right;

@@ -8,7 +8,8 @@ namespace IxlaRel.OpenGL.UI.Controls
     /// <summary>
     /// Draws a bitmap. Setting Image sizes the control to it. The bitmap is drawn at its own size,
     /// centred and zoomed by the control's Zoom; Fill zooms it to cover the control; with Insets it
-    /// is stretched to the control's size, leaving the inset edges and corners unstretched.
+    /// is stretched to the control's size, leaving the inset edges and corners unstretched. It takes
+    /// no touches unless TouchEnabled is set, so they reach the control it is in.
     /// </summary>
     public class FNImage : FNControl
     {
@@ -21,6 +22,7 @@ namespace IxlaRel.OpenGL.UI.Controls
         /// its middle stretches.</param>
         public FNImage(FNCanvas canvas, string name, FNBitmap image = null, bool useImageSizeInsets = false) : base(canvas, name)
         {
+            touchEnabled = false;
             Image = image;
             if (useImageSizeInsets && image != null) Insets = new FNRectangleInsets(image.Size);
         }

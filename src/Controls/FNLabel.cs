@@ -8,6 +8,7 @@ namespace IxlaRel.OpenGL.UI.Controls
     /// <summary>
     /// Text drawn as one textured quad a glyph from its font's atlas, placed in the frame by
     /// Alignment; lines break at '\n'. A label made by FNUtils.CreateLabel sizes itself to its text.
+    /// It takes no touches unless TouchEnabled is set, so they reach the control it is in.
     /// </summary>
     public class FNLabel : FNControl
     {
@@ -30,6 +31,7 @@ namespace IxlaRel.OpenGL.UI.Controls
         {
             this.text = text ?? "";
             font = canvas.GetFont(FNFont.DefaultFontSize);
+            touchEnabled = false;
         }
 
         protected override void Dispose(bool disposing)

@@ -7,6 +7,7 @@ namespace IxlaRel.OpenGL.UI.Controls
     {
         public FNLink(FNCanvas canvas, string name, string text) : base(canvas, name, text)
         {
+            touchEnabled = true;
         }
     }
 }

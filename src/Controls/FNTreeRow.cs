@@ -28,7 +28,6 @@ namespace IxlaRel.OpenGL.UI.Controls
             Add(expandButton);
 
             iconImage = new FNImage(canvas, "iconImage");
-            iconImage.TouchEnabled = false;
             Add(iconImage);
 
             checkbox = new FNCheckbox(canvas, "checkbox", null, FNCheckboxType.Check);
@@ -36,7 +35,6 @@ namespace IxlaRel.OpenGL.UI.Controls
             Add(checkbox);
 
             textLabel = FNUtils.CreateLabel(canvas, "textLabel");
-            textLabel.TouchEnabled = false;
             Add(textLabel);
 
             Height = FNTree.DefaultHeight;

@@ -17,7 +17,6 @@ namespace IxlaRel.OpenGL.UI.Controls
         public FNVoiceCommandsPopup(FNCanvas canvas) : base(canvas, "voiceCommandsPopup", Rectangle.Empty, DefaultBackgroundColor)
         {
             label = FNUtils.CreateLabel(canvas, "voiceCommandsLabel");
-            label.TouchEnabled = false;
             Add(label);
         }
 
