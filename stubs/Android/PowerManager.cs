@@ -7,17 +7,11 @@ namespace Android.OS
     public class PowerManager
     {
         /// <summary>
-        /// The wake lock made last, or null (lets a test see what was done with it).
-        /// </summary>
-        public WakeLock LastWakeLock { get; private set; }
-
-        /// <summary>
         /// Makes a new, released wake lock.
         /// </summary>
         public WakeLock NewWakeLock(WakeLockFlags flags, string tag)
         {
-            LastWakeLock = new WakeLock();
-            return LastWakeLock;
+            return new WakeLock();
         }
 
         public class WakeLock : IDisposable
@@ -26,11 +20,6 @@ namespace Android.OS
             /// Whether the lock is acquired and not yet released.
             /// </summary>
             public bool IsHeld { get; private set; }
-
-            /// <summary>
-            /// Whether Dispose was called.
-            /// </summary>
-            public bool IsDisposed { get; private set; }
 
             /// <summary>
             /// Holds the lock.
@@ -49,11 +38,11 @@ namespace Android.OS
             }
 
             /// <summary>
-            /// Marks the lock disposed.
+            /// Releases the lock.
             /// </summary>
             public void Dispose()
             {
-                IsDisposed = true;
+                IsHeld = false;
             }
         }
     }
