@@ -64,8 +64,7 @@ namespace IxlaRel.OpenGL.UI.Tests
                 panel.Location = new Point(30, 40);
                 second.Location = new Point(50, 5);
                 Assert.Equal(new Rectangle(80, 45, second.Width, second.Height), view.BoundingRectangle);
-                canvas.HandleTouchInput(new FNTouchInput(FNInputAction.Down, new Point(85, 50)));
-                canvas.HandleTouchInput(new FNTouchInput(FNInputAction.Up, new Point(85, 50)));
+                fixture.Tap(85, 50);
                 second.Visible = false;
                 second.Name = "renamed";
                 second.AutomationId = "secondButton";

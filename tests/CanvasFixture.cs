@@ -87,6 +87,15 @@ namespace IxlaRel.OpenGL.UI.Tests
             return Pixel(x, y);
         }
 
+        /// <summary>
+        /// Touches down and up at the canvas location, as a tap of one finger.
+        /// </summary>
+        public void Tap(int x, int y)
+        {
+            Canvas.HandleTouchInput(new FNTouchInput(FNInputAction.Down, new Point(x, y)));
+            Canvas.HandleTouchInput(new FNTouchInput(FNInputAction.Up, new Point(x, y)));
+        }
+
         public Color Pixel(int x, int y)
         {
             var pixel = new byte[4];

@@ -50,9 +50,7 @@ namespace IxlaRel.OpenGL.UI.Tests
         private void Tap(FNControl control)
         {
             var p = Canvas.CanvasLocation(control);
-            p.Offset(control.Width / 2, control.Height / 2);
-            Canvas.HandleTouchInput(new FNTouchInput(FNInputAction.Down, p));
-            Canvas.HandleTouchInput(new FNTouchInput(FNInputAction.Up, p));
+            fixture.Tap(p.X + control.Width / 2, p.Y + control.Height / 2);
         }
 
         [Fact]

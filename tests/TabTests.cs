@@ -52,12 +52,6 @@ namespace IxlaRel.OpenGL.UI.Tests
             fixture.Canvas.HandleTouchInput(new FNTouchInput(action, new Point(x, y)));
         }
 
-        private void Tap(int x, int y)
-        {
-            Touch(FNInputAction.Down, x, y);
-            Touch(FNInputAction.Up, x, y);
-        }
-
         /// <summary>
         /// Pixels of the text colour in rows y0..y1 across the first tab.
         /// </summary>
@@ -78,7 +72,7 @@ namespace IxlaRel.OpenGL.UI.Tests
                 var tabs = Build(out var one, out var two);
                 Assert.Equal(Opaque(Color.Red), fixture.Draw(100, 150));
 
-                Tap(300, 20);
+                fixture.Tap(300, 20);
 
                 Assert.Same(two, tabs.SelectedTab);
                 Assert.True(two.Selected);
@@ -205,7 +199,7 @@ namespace IxlaRel.OpenGL.UI.Tests
                 one.Enabled = false;
                 Assert.Equal(Opaque(Color.Olive), fixture.Draw(20, 20));
                 Assert.Equal(FNTab.DefaultDisabledTextColor, one.TitleLabel.TextColor);
-                Tap(20, 20);
+                fixture.Tap(20, 20);
                 Assert.Same(two, tabs.SelectedTab);
                 two.Enabled = false;
                 Assert.Equal(Opaque(Color.Gray), fixture.Draw(220, 20));

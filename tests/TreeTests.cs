@@ -31,8 +31,7 @@ namespace IxlaRel.OpenGL.UI.Tests
         private void Touch(int x, int y)
         {
             fixture.Draw(0, 0);
-            fixture.Canvas.HandleTouchInput(new FNTouchInput(FNInputAction.Down, new Point(x, y)));
-            fixture.Canvas.HandleTouchInput(new FNTouchInput(FNInputAction.Up, new Point(x, y)));
+            fixture.Tap(x, y);
         }
 
         private void Key(FNKeyCode key)
