@@ -776,22 +776,22 @@ namespace IxlaRel.OpenGL.UI
 			{
 				if (control.ShowTooltip)
 				{
+					string number;
+					// Tooltip numbers 1 to 99 are written as words from the numbers list, and
+					// anything else falls back to the digits. Both an "item N" phrase and the
+					// title phrase are bound to the control.
+					if (control.Tooltip.Number > 0 && control.Tooltip.Number <= numbers.Count)
+						number = string.Format(FNRes.Str.ItemNumber, numbers[control.Tooltip.Number - 1]);
+					else
+						number = string.Format(FNRes.Str.ItemNumber, control.Tooltip.Number);
+
+					FNVoiceCommand voiceCommand = new FNVoiceCommand(rootControl, control, number, null, null);
+					voiceCommands.Add(voiceCommand);
+
 					// The list being built holds the whole root's commands so far, so a title
 					// already taken by an earlier control is not registered again.
 					if (voiceCommands.Find((c) => c.Command == control.Tooltip.Title) == null)
 					{
-						string number;
-						// Tooltip numbers 1 to 99 are written as words from the numbers list, and
-						// anything else falls back to the digits. Both an "item N" phrase and the
-						// title phrase are bound to the control.
-						if (control.Tooltip.Number > 0 && control.Tooltip.Number <= numbers.Count)
-							number = string.Format(FNRes.Str.ItemNumber, numbers[control.Tooltip.Number - 1]);
-						else
-							number = string.Format(FNRes.Str.ItemNumber, control.Tooltip.Number);
-
-						FNVoiceCommand voiceCommand = new FNVoiceCommand(rootControl, control, number, null, null);
-						voiceCommands.Add(voiceCommand);
-
 						voiceCommand = new FNVoiceCommand(rootControl, control, control.Tooltip.Title, null, null);
 						voiceCommands.Add(voiceCommand);
 					}

@@ -79,6 +79,38 @@ namespace IxlaRel.OpenGL.UI.Tests
         }
 
         [Fact]
+        public void PushedTreeRowsAnswerToTheirDrawnNumbers()
+        {
+            fixture.Run(() =>
+            {
+                var canvas = fixture.Canvas;
+                var receiver = canvas.VoiceCommandReceiver;
+                foreach (var old in receiver.Commands.Select((c) => c.RootControl).Where((c) => c != null).Distinct().ToList())
+                    receiver.Remove(old);
+                receiver.Activity = new Activity();
+                var stack = new FNStackContainer(canvas, "voiceStack");
+                canvas.RootControl.Add(stack);
+                stack.Frame = canvas.RootControl.Frame;
+                var screen = new FNControl(canvas, "treeScreen", Rectangle.Empty, Color.White);
+                var tree = new FNTree(canvas, "tree") { Frame = new Rectangle(0, 0, 300, 200) };
+                var fruit = new FNTreeNode("Fruit") { Expanded = true };
+                var apple = new FNTreeNode("Apple");
+                fruit.Nodes.Add(apple);
+                tree.Nodes.Add(fruit);
+                screen.Add(tree);
+                stack.Push(screen);
+
+                // the rows: Fruit 1, its expand button 2, Apple 3
+                Assert.Equal(3, tree.Controls.OfType<FNTreeRow>().Single((r) => r.Visible && r.Node == apple).Tooltip.Number);
+                Assert.True(Hear("item three"));
+                Assert.Same(apple, tree.SelectedNode);
+
+                receiver.Remove(stack);
+                receiver.Activity = null;
+            });
+        }
+
+        [Fact]
         public void AddRegistersEachTitleOnceAndOnlyOnChange()
         {
             fixture.Run(() =>
@@ -95,6 +127,11 @@ namespace IxlaRel.OpenGL.UI.Tests
                 Assert.Equal(1, changed);
                 // two buttons titled alike register the title once
                 Assert.Equal(1, receiver.Commands.Count((c) => c.Command == "Delete"));
+                // the second keeps its number
+                var deleted = 0;
+                root.Controls[1].Tapped += (sender, e) => deleted++;
+                Assert.True(Hear("item two"));
+                Assert.Equal(1, deleted);
                 Assert.True(Hear("save all"));
                 Assert.Equal(1, saved);
                 receiver.Add(root);

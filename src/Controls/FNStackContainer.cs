@@ -616,7 +616,11 @@ namespace IxlaRel.OpenGL.UI.Controls
 
 			// add new container controls
 			if (control != null)
+			{
 				AddContainerControls(control);
+				// laid out first, so what its layout shows (a tree's rows) is numbered and registered
+				control.RefreshAll();
+			}
 
 			// end pushing
 			NumberTooltips(firstTooltip);
