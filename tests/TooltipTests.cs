@@ -114,6 +114,11 @@ namespace IxlaRel.OpenGL.UI.Tests
                 Assert.Equal(new Size(32 + titleWidth + 20, 32), image.Size);
                 Assert.Equal(142, tooltip.TitleLabel.X);
                 Assert.True(tooltip.NumberLabel.Visible && tooltip.TitleLabel.Visible);
+                // untitled, the Text view falls back to the number, and draws it
+                tooltip.Title = "";
+                Show(FNTooltipView.Text);
+                Assert.Contains("#", Snapshot(100, 100, 32, 32));
+                tooltip.Title = "Open";
 
                 // Number view: 32x32 background, overlap 5, control at (100,100) sized 60x40
                 Show(FNTooltipView.Number);
@@ -181,6 +186,8 @@ namespace IxlaRel.OpenGL.UI.Tests
                 root.Add(modal);
                 var onModal = new FNButton(canvas, "onModal", "On") { Location = new Point(10, 10) };
                 modal.Add(onModal);
+                var afterModal = new FNButton(canvas, "afterModal", "After") { Location = new Point(10, 250) };
+                root.Add(afterModal);
                 root.NumberTooltips();
                 cover.Tooltip.Show = false;
                 inArea.Tooltip.Position = FNTooltipPosition.Before | FNTooltipPosition.Below;
@@ -195,6 +202,8 @@ namespace IxlaRel.OpenGL.UI.Tests
                 Assert.Equal(Color.FromArgb(255, 0, 0, 255), fixture.Draw(12, 12));
                 Assert.Equal(Color.FromArgb(255, 255, 255, 255), fixture.Pixel(252, 202));
                 Assert.Equal(Gold, fixture.Pixel(262, 212));
+                // nor on a control drawn after the modal
+                Assert.NotEqual(Gold, fixture.Pixel(12, 252));
                 canvas.ModalControl = null;
 
                 canvas.Animate(new FNControlAnimation(1, ok, FNAnimationFlags.None, ok.Frame, ok.Frame));

@@ -2470,6 +2470,7 @@ namespace IxlaRel.OpenGL.UI.Controls
 		public virtual void DrawTooltips(FNDrawState drawState)
 		{
 			var saveScissor = drawState.Scissor;
+			var saveUnderModal = drawState.UnderModal;
 
 			if (ClipTooltips)
 			{
@@ -2483,7 +2484,7 @@ namespace IxlaRel.OpenGL.UI.Controls
 			}
 			
 			// The modal control's own subtree is no longer treated as under the modal, so its
-			// tooltips are drawn.
+			// tooltips are drawn; the flag is restored once the subtree is done.
 			if (this == canvas.ModalControl) drawState.UnderModal = false;
 			if (controls != null && canvas.TooltipView != FNTooltipView.None)
 			{
@@ -2491,6 +2492,7 @@ namespace IxlaRel.OpenGL.UI.Controls
 			}
 			
 			drawState.Scissor = saveScissor;
+			drawState.UnderModal = saveUnderModal;
 		}
 		
 		/// <summary>
@@ -2526,12 +2528,12 @@ namespace IxlaRel.OpenGL.UI.Controls
 					drawState.Rotation = imageRotation;
 					DrawControl(control.Tooltip.Image, drawState);
 
-					// draw the tooltip number
+					// draw the tooltip number, as the tooltip's refresh set it visible
 					drawState.Rotation = textRotation;
-					if ((canvas.TooltipView & FNTooltipView.Number) != 0) DrawControl(control.Tooltip.NumberLabel, drawState);
+					DrawControl(control.Tooltip.NumberLabel, drawState);
 					
-					// draw the tooltip text
-					if ((canvas.TooltipView & FNTooltipView.Text) != 0) DrawControl(control.Tooltip.TitleLabel, drawState);
+					// draw the tooltip text, as the tooltip's refresh set it visible
+					DrawControl(control.Tooltip.TitleLabel, drawState);
 
 					// restore the draw state
 					drawState.Rotation = 0.0f;
