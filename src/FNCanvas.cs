@@ -5,6 +5,7 @@ using OpenTK;
 using OpenTK.Graphics.ES20;
 using OpenTK.Input;
 using IxlaRel.OpenGL.Res;
+using IxlaRel.OpenGL.UI.Automation;
 using IxlaRel.OpenGL.UI.Controls;
 
 namespace IxlaRel.OpenGL.UI
@@ -33,6 +34,7 @@ namespace IxlaRel.OpenGL.UI
         protected bool leftButtonDown, rightButtonDown;
         protected FNControl mouseControl;
         protected FNControl lastClickControl;
+        protected bool automationEnabled;
 
         public FNCanvas(int width, int height, string title) : base(width, height, title)
         {
@@ -98,7 +100,16 @@ namespace IxlaRel.OpenGL.UI
         /// <summary>
         /// When set, controls made on this canvas get virtual views for automation.
         /// </summary>
-        public bool AutomationEnabled { get; set; }
+        public bool AutomationEnabled
+        {
+            get { return automationEnabled; }
+            set
+            {
+                automationEnabled = value;
+                // the root control, made before this could be set, gets its view too
+                if (value && rootControl.VirtualView == null) rootControl.VirtualView = new FNVirtualViewGroup(rootControl);
+            }
+        }
 
         /// <summary>
         /// The model view matrix of what is being drawn; the shaders multiply it by the projection.

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using System.Linq;
 using IxlaRel.OpenGL.UI.Automation;
 using IxlaRel.OpenGL.UI.Controls;
 using Xunit;
@@ -109,6 +110,16 @@ namespace IxlaRel.OpenGL.UI.Tests
                 c.VirtualView = new FNVirtualView(c);
                 Assert.Empty(group.Children);
                 Assert.Null(cView.Parent);
+
+                // the root has a view with the top-level controls' in order, and a stack's views
+                // follow its title bar to the front at each push
+                var stack = new FNStackContainer(canvas, "stack") { Frame = new Rectangle(0, 0, 200, 100) };
+                canvas.RootControl.Add(panel);
+                canvas.RootControl.Add(stack);
+                Assert.Equal(new[] { panel.VirtualView, stack.VirtualView }, ((FNVirtualViewGroup)canvas.RootControl.VirtualView).Children);
+                stack.Push(new FNControl(canvas, "one"), false);
+                stack.Push(new FNControl(canvas, "two"), false);
+                Assert.Equal(stack.Controls.Select((control) => control.VirtualView), ((FNVirtualViewGroup)stack.VirtualView).Children);
             });
         }
 

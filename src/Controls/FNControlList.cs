@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using IxlaRel.OpenGL.UI.Automation;
 
 namespace IxlaRel.OpenGL.UI.Controls
 {
@@ -71,7 +72,10 @@ namespace IxlaRel.OpenGL.UI.Controls
         /// </summary>
         public void BringToFront(FNControl control)
         {
-            if (base.Remove(control)) base.Add(control);
+            if (!base.Remove(control)) return;
+            base.Add(control);
+            // the owner's view group keeps the controls' order
+            (owner?.VirtualView as FNVirtualViewGroup)?.AddChild(control, -1);
         }
     }
 }
