@@ -67,7 +67,9 @@ namespace IxlaRel.OpenGL.UI
                         // the second finger lifts while the first is still down
                         handler?.Invoke(control, EventArgs.Empty);
                     }
-                    pressed = secondDown = false;
+                    // only the lift of the last finger ends the press
+                    if (input.NumTouches <= 1) pressed = false;
+                    secondDown = false;
                     break;
                 case FNInputAction.Cancel:
                     pressed = secondDown = false;

@@ -283,8 +283,11 @@ namespace IxlaRel.OpenGL.UI.Tests
                 Touch(FNInputAction.Down, new Point(100, 100));
                 Touch(FNInputAction.Down, new Point(100, 100), new Point(150, 120));
                 Touch(FNInputAction.Up, new Point(100, 100), new Point(150, 120));
+                // a second tap of the second finger while the first is still held
+                Touch(FNInputAction.Down, new Point(100, 100), new Point(150, 120));
+                Touch(FNInputAction.Up, new Point(100, 100), new Point(150, 120));
                 Touch(FNInputAction.Up, new Point(100, 100));
-                Assert.Equal(new[] { "left", "up", "press and tap" }, seen);
+                Assert.Equal(new[] { "left", "up", "press and tap", "press and tap" }, seen);
             });
         }
     }

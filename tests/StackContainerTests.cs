@@ -217,6 +217,21 @@ namespace IxlaRel.OpenGL.UI.Tests
                 Assert.Equal("popped B>A", log.Last());
                 Assert.Null(b.Canvas);
 
+                // Back tapped again while the first pop still slides: each slide's end reports
+                // and disposes its own screen
+                FNControl m = Screen("M", Color.Green), t = Screen("T", Color.Green);
+                m.ContainerInfo.DisposeOnClose = t.ContainerInfo.DisposeOnClose = true;
+                stack.Push(m, false);
+                stack.Push(t, false);
+                log.Clear();
+                stack.BackButton.Tap();
+                Canvas.AdvanceFrame(0.1);
+                stack.BackButton.Tap();
+                Canvas.AdvanceFrame(1);
+                Assert.Equal(new[] { "back", "popping T>M", "back", "popping M>A", "popped T>A", "popped M>A" }, log);
+                Assert.Null(t.Canvas);
+                Assert.Null(m.Canvas);
+
                 log.Clear();
                 stack.Push(Screen("C", Color.Green), false);
                 stack.Push(Screen("D", Color.Green), false);

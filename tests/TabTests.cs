@@ -149,7 +149,7 @@ namespace IxlaRel.OpenGL.UI.Tests
         {
             fixture.Run(() =>
             {
-                Build(out var one, out var two);
+                var tabs = Build(out var one, out var two);
                 two.BadgeText = "3";
                 var badge = two.Controls.OfType<FNBadge>().Single();
                 fixture.Draw(0, 0);
@@ -162,6 +162,9 @@ namespace IxlaRel.OpenGL.UI.Tests
                 Assert.Equal("123", badge.Text);
                 Assert.Equal(new Point(two.Width - badge.Width - 10, 10), badge.Location);
                 Assert.Equal(Opaque(FNBadge.DefaultColor), fixture.Pixel(200 + badge.X + 3, badge.Y + badge.Height / 2));
+                // a tap on the badge reaches its tab
+                fixture.Tap(200 + badge.X + badge.Width / 2, badge.Y + badge.Height / 2);
+                Assert.Same(two, tabs.SelectedTab);
 
                 var x = 200 + badge.X + badge.Width / 2;
                 two.BadgeText = "";

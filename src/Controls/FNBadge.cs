@@ -4,7 +4,8 @@ namespace IxlaRel.OpenGL.UI.Controls
 {
     /// <summary>
     /// A short text on a rounded background, such as a count pinned to a tab; it sizes itself to
-    /// the text when refreshed.
+    /// the text when refreshed. It takes no touches unless TouchEnabled is set, so they reach the
+    /// control it is in.
     /// </summary>
     public class FNBadge : FNControl
     {
@@ -17,6 +18,7 @@ namespace IxlaRel.OpenGL.UI.Controls
 
         public FNBadge(FNCanvas canvas, string name, string text) : base(canvas, name, Rectangle.Empty, DefaultColor)
         {
+            touchEnabled = false;
             label = FNUtils.CreateLabel(canvas, name + "Label", text, DefaultFontSize, true);
             label.TextColor = DefaultTextColor;
             Add(label);

@@ -643,6 +643,8 @@ namespace IxlaRel.OpenGL.UI.Controls
 			Remove(animation.control);
 			if (Top != null)
 				Top.HasFocus = true;
+			// the screen whose slide ended, though a second pop may have begun since
+			poppedControl = animation.control;
 			FirePopped();
 		}
 
