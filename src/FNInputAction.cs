@@ -1,16 +1,20 @@
 namespace IxlaRel.OpenGL.UI
 {
-    /// <summary>
-    /// What a touch or mouse input reports.
-    /// </summary>
-    public enum FNInputAction
-    {
-        None,
-        Down,
-        Move,
-        Up,
-        Cancel,
-        DoubleTap,
-        Wheel
-    }
+	#region Enumerations
+
+	/// <summary>
+	/// What a touch or mouse input reports.
+	/// </summary>
+	public enum FNInputAction
+	{
+		None,
+		Down,
+		Move,
+		Up,
+		Cancel,
+		DoubleTap,
+		Wheel
+	}
+
+	#endregion
 }

@@ -1,21 +1,25 @@
 namespace IxlaRel.OpenGL.UI
 {
-    /// <summary>
-    /// Keys the controls act on.
-    /// </summary>
-    public enum FNKeyCode
-    {
-        None,
-        Tab,
-        Enter,
-        Escape,
-        Home,
-        End,
-        PageUp,
-        PageDown,
-        Left,
-        Up,
-        Right,
-        Down
-    }
+	#region Enumerations
+
+	/// <summary>
+	/// Keys the controls act on.
+	/// </summary>
+	public enum FNKeyCode
+	{
+		None,
+		Tab,
+		Enter,
+		Escape,
+		Home,
+		End,
+		PageUp,
+		PageDown,
+		Left,
+		Up,
+		Right,
+		Down
+	}
+
+	#endregion
 }

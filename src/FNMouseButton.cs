@@ -1,11 +1,15 @@
 namespace IxlaRel.OpenGL.UI
 {
-    /// <summary>
-    /// Mouse buttons.
-    /// </summary>
-    public enum FNMouseButton
-    {
-        Left,
-        Right
-    }
+	#region Enumerations
+
+	/// <summary>
+	/// Mouse buttons.
+	/// </summary>
+	public enum FNMouseButton
+	{
+		Left,
+		Right
+	}
+
+	#endregion
 }

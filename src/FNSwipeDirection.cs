@@ -1,13 +1,17 @@
 namespace IxlaRel.OpenGL.UI
 {
-    /// <summary>
-    /// Direction of a swipe.
-    /// </summary>
-    public enum FNSwipeDirection
-    {
-        Left,
-        Right,
-        Up,
-        Down
-    }
+	#region Enumerations
+
+	/// <summary>
+	/// Direction of a swipe.
+	/// </summary>
+	public enum FNSwipeDirection
+	{
+		Left,
+		Right,
+		Up,
+		Down
+	}
+
+	#endregion
 }

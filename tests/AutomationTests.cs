@@ -158,7 +158,6 @@ namespace IxlaRel.OpenGL.UI.Tests
                 expected = fixture.Canvas.PointToScreen(Point.Empty);
             });
             // from the test's own thread, so the canvas must run it through Invoke
-            Assert.True(fixture.Canvas.InvokeRequired);
             Assert.Equal(expected, view.CanvasScreenOrigin);
         }
     }

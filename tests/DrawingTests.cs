@@ -257,7 +257,7 @@ namespace IxlaRel.OpenGL.UI.Tests
                 for (var ii = 0; ii < 36; ii++, canvas.AdvanceFrame(1.0 / 30)) // a frame every 0.1 s at 30 a second
                     if (ii % 3 == 0) frames[ii / 3] = fixture.Draw(200, 150);
                 Assert.True(frames[0].G > 240 && frames[1] != frames[0], frames[1].ToString());
-                Assert.Equal(0, spinner.Spinner.FrameIndex);
+                Assert.Same(FNSpinner.DefaultSpinner1, spinner.Spinner.Image);
                 var old = FNUtils.CreateLabel(canvas, "old", "Hello", 23);
                 canvas.RootControl.Add(old);
                 fixture.Draw(0, 0);
@@ -272,7 +272,7 @@ namespace IxlaRel.OpenGL.UI.Tests
                 Assert.True(Lit(0, 0, label.Width, label.Height).Width > label.Width / 2);
                 spinner.Visible = false;
                 canvas.AdvanceFrame(1);
-                Assert.Equal(0, spinner.Spinner.FrameIndex);
+                Assert.Same(FNSpinner.DefaultSpinner1, spinner.Spinner.Image);
                 Assert.Equal(Red, fixture.Draw(200, 150));
             });
         }

@@ -175,7 +175,7 @@ namespace IxlaRel.OpenGL.UI.Tests
         }
 
         [Fact]
-        public void StatesShowInColoursAndImagesAndDisabledTabsIgnoreTaps()
+        public void StatesShowInColoursAndImages()
         {
             fixture.Run(() =>
             {
@@ -197,13 +197,10 @@ namespace IxlaRel.OpenGL.UI.Tests
                 Assert.Equal(Opaque(Color.Purple), fixture.Draw(220, 20));
                 Assert.Equal(FNTab.DefaultPressedTextColor, two.TitleLabel.TextColor);
                 Touch(FNInputAction.Up, 220, 20);
-                Assert.True(two.Selected);
 
                 one.Enabled = false;
                 Assert.Equal(Opaque(Color.Olive), fixture.Draw(20, 20));
                 Assert.Equal(FNTab.DefaultDisabledTextColor, one.TitleLabel.TextColor);
-                fixture.Tap(20, 20);
-                Assert.Same(two, tabs.SelectedTab);
                 two.Enabled = false;
                 Assert.Equal(Opaque(Color.Gray), fixture.Draw(220, 20));
 

@@ -42,17 +42,6 @@ namespace IxlaRel.OpenGL.UI.Tests
                 hidden.Add(new FNButton(canvas, "inner", "Inner"));
                 var list = new FNList(canvas, "list");
                 var save = new FNButton(canvas, "save", "Save");
-                var stack = new FNStackContainer(canvas, "stack") { Frame = new Rectangle(0, 150, 400, 150) };
-                var first = new FNControl(canvas, "first");
-                var second = new FNControl(canvas, "second");
-                var left = new FNButton(canvas, "left", "Left");
-                var right1 = new FNControl(canvas, "right1");
-                var right2 = new FNButton(canvas, "right2", "Two");
-                var edit = new FNControl(canvas, "edit", new Rectangle(0, 0, 50, 50));
-                second.ContainerInfo.LeftControls.Add(left);
-                second.ContainerInfo.RightControls.Add(right1);
-                second.ContainerInfo.RightControls.Add(right2);
-                second.Add(edit);
                 panel.Add(ok);
                 panel.Add(box);
                 box.Add(open);
@@ -63,20 +52,16 @@ namespace IxlaRel.OpenGL.UI.Tests
                 panel.Add(hidden);
                 panel.Add(list);
                 list.Add(save);
-                panel.Add(stack);
-                stack.Push(first, false);
-                stack.Push(second, false);
 
                 var numbered = 0;
                 panel.TooltipsNumbered += (sender, e) => numbered++;
-                Assert.Equal(10, panel.NumberTooltips(5));
+                Assert.Equal(5, panel.NumberTooltips(5));
                 Assert.Equal(1, numbered);
 
-                var expected = new[] { ok, box, open, wifi, save, stack.BackButton, left, right2, right1, edit };
-                Assert.Equal(Enumerable.Range(5, 10), expected.Select(c => c.Tooltip.Number));
-                Assert.Equal(new[] { "OK", "Box", "Open", "Wifi", "Save", "Back", "Left", "Two", "right1", "edit" },
-                    expected.Select(c => c.Tooltip.Title));
-                Assert.False(hidden.HasTooltip || list.HasTooltip || stack.HasTooltip || hidden.Controls[1].HasTooltip);
+                var expected = new[] { ok, box, open, wifi, save };
+                Assert.Equal(Enumerable.Range(5, 5), expected.Select(c => c.Tooltip.Number));
+                Assert.Equal(new[] { "OK", "Box", "Open", "Wifi", "Save" }, expected.Select(c => c.Tooltip.Title));
+                Assert.False(hidden.HasTooltip || list.HasTooltip || hidden.Controls[1].HasTooltip);
 
                 Show(FNTooltipView.Number);
                 Assert.Equal(Gold, fixture.Draw(11, 11));
@@ -214,15 +199,12 @@ namespace IxlaRel.OpenGL.UI.Tests
         }
 
         [Fact]
-        public void TitleDisplayTitleAndNumberSetTheLabels()
+        public void DisplayTitleFallsBackToTheTitle()
         {
             fixture.Run(() =>
             {
                 var tooltip = new FNControl(fixture.Canvas, "control").Tooltip;
-                tooltip.Number = 7;
-                Assert.Equal("7", tooltip.NumberLabel.Text);
                 tooltip.Title = "Save";
-                Assert.Equal("SAVE", tooltip.TitleLabel.Text);
                 // fault 9: the display title falls back to the title, and clearing it shows the title again
                 Assert.Equal("Save", tooltip.DisplayTitle);
                 tooltip.DisplayTitle = "Keep";

@@ -185,8 +185,7 @@ namespace IxlaRel.OpenGL.UI.Tests
                 Assert.Equal(new Size(190, 640), tree.ContentSize);
                 Assert.Equal(new Size(190, 150), tree.VisibleContentSize);
 
-                fixture.Canvas.HandleMouseInput(new FNMouseInput(FNInputAction.Wheel, FNMouseButton.Left, new Point(100, 100), 0, -120, FNKeyModifiers.None));
-                Assert.Equal(new Point(0, FNScrollArea.DefaultScrollStep), tree.ContentOffset);
+                tree.ContentOffset = new Point(0, 40);
                 fixture.Draw(0, 0);
                 Assert.Null(Row(tree, "Node 0"));
                 Touch(100, 10);

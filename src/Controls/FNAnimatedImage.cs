@@ -26,14 +26,6 @@ namespace IxlaRel.OpenGL.UI.Controls
             base.Dispose(disposing);
         }
 
-        /// <summary>
-        /// Index of the frame being shown.
-        /// </summary>
-        public int FrameIndex
-        {
-            get { return frameIndex; }
-        }
-
         public override bool Visible
         {
             get { return base.Visible; }

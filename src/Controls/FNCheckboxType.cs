@@ -1,10 +1,14 @@
 namespace IxlaRel.OpenGL.UI.Controls
 {
-    /// <summary>
-    /// Checkbox kinds.
-    /// </summary>
-    public enum FNCheckboxType
-    {
-        Check
-    }
+	#region Enumerations
+
+	/// <summary>
+	/// Checkbox kinds.
+	/// </summary>
+	public enum FNCheckboxType
+	{
+		Check
+	}
+
+	#endregion
 }

@@ -6,15 +6,10 @@ namespace IxlaRel.OpenGL.UI.Controls
     /// <summary>
     /// Shows part of a content larger than itself: its children are placed in content coordinates
     /// and drawn, hit and located shifted by ContentOffset. Scroll bars appear when the content is
-    /// larger than the area; the wheel and the bars scroll it.
+    /// larger than the area; the bars scroll it.
     /// </summary>
     public class FNScrollArea : FNControl
     {
-        /// <summary>
-        /// Pixels scrolled by one wheel notch.
-        /// </summary>
-        public static int DefaultScrollStep = FNCanvas.Scale(40);
-
         protected Size contentSize;
         protected Point contentOffset;
         protected FNScrollBar horizontalScrollBar, verticalScrollBar;
@@ -181,16 +176,6 @@ namespace IxlaRel.OpenGL.UI.Controls
                 if (hit != null) return hit;
             }
             return this;
-        }
-
-        public override void HandleMouseInput(FNMouseInput input)
-        {
-            base.HandleMouseInput(input);
-            if (!input.Handled && input.Action == FNInputAction.Wheel && contentSize.Height > VisibleContentSize.Height)
-            {
-                ContentOffset = new Point(contentOffset.X, contentOffset.Y - input.Delta * DefaultScrollStep / 120);
-                input.Handled = true;
-            }
         }
     }
 }

@@ -23,11 +23,6 @@ namespace IxlaRel.OpenGL.UI.Controls
             InputTypes = FNInputType.Key | FNInputType.Tab;
         }
 
-        public FNTabList Tabs
-        {
-            get { return tabs; }
-        }
-
         public bool TabsOnTop
         {
             get { return tabsOnTop; }

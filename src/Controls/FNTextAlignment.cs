@@ -1,18 +1,22 @@
 namespace IxlaRel.OpenGL.UI.Controls
 {
-    /// <summary>
-    /// Where a label places its text within its frame.
-    /// </summary>
-    public enum FNTextAlignment
-    {
-        TopLeft,
-        TopCenter,
-        TopRight,
-        MiddleLeft,
-        MiddleCenter,
-        MiddleRight,
-        BottomLeft,
-        BottomCenter,
-        BottomRight
-    }
+	#region Enumerations
+
+	/// <summary>
+	/// Where a label places its text within its frame.
+	/// </summary>
+	public enum FNTextAlignment
+	{
+		TopLeft,
+		TopCenter,
+		TopRight,
+		MiddleLeft,
+		MiddleCenter,
+		MiddleRight,
+		BottomLeft,
+		BottomCenter,
+		BottomRight
+	}
+
+	#endregion
 }

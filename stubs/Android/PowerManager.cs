@@ -1,5 +1,5 @@
 // Stand-in for Android's Android.OS.PowerManager: only the members that FNVoiceCommandReceiver calls, for the desktop build.
-// There is no screen to wake here; the wake locks only record what was done with them.
+// There is no screen to wake here; the wake locks do nothing.
 using System;
 
 namespace Android.OS
@@ -7,7 +7,7 @@ namespace Android.OS
     public class PowerManager
     {
         /// <summary>
-        /// Makes a new, released wake lock.
+        /// Makes a new wake lock.
         /// </summary>
         public WakeLock NewWakeLock(WakeLockFlags flags, string tag)
         {
@@ -17,16 +17,10 @@ namespace Android.OS
         public class WakeLock : IDisposable
         {
             /// <summary>
-            /// Whether the lock is acquired and not yet released.
-            /// </summary>
-            public bool IsHeld { get; private set; }
-
-            /// <summary>
             /// Holds the lock.
             /// </summary>
             public void Acquire()
             {
-                IsHeld = true;
             }
 
             /// <summary>
@@ -34,7 +28,6 @@ namespace Android.OS
             /// </summary>
             public void Release()
             {
-                IsHeld = false;
             }
 
             /// <summary>
@@ -42,7 +35,6 @@ namespace Android.OS
             /// </summary>
             public void Dispose()
             {
-                IsHeld = false;
             }
         }
     }

@@ -55,11 +55,6 @@ namespace Com.Vuzix.Sdk.Speechrecognitionservice
         public static bool RecognizerEnabled { get; private set; } = true;
 
         /// <summary>
-        /// The setting of the last TriggerVoiceAudio call (false at start): whether a tone sounds on a recognized phrase.
-        /// </summary>
-        public static bool VoiceAudioTriggered { get; private set; }
-
-        /// <summary>
         /// The keycode of the last keycode phrase heard, or 0.
         /// </summary>
         public int LastKeycode { get; private set; }
@@ -73,11 +68,10 @@ namespace Com.Vuzix.Sdk.Speechrecognitionservice
         }
 
         /// <summary>
-        /// Turns the tone on a recognized phrase on or off.
+        /// Turns the tone on a recognized phrase on or off; no tone sounds here.
         /// </summary>
         public static void TriggerVoiceAudio(Context context, bool enable)
         {
-            VoiceAudioTriggered = enable;
         }
 
         /// <summary>
