@@ -48,6 +48,21 @@ namespace IxlaRel.OpenGL.UI.Tests
             return root;
         }
 
+        // A stack filling the canvas, whose screens the canvas's receiver hears, as a program joins them.
+        private FNStackContainer ListeningStack()
+        {
+            var canvas = fixture.Canvas;
+            var receiver = canvas.VoiceCommandReceiver;
+            // forget the screens of other tests
+            foreach (var old in receiver.Commands.Select((c) => c.RootControl).Where((c) => c != null).Distinct().ToList())
+                receiver.Remove(old);
+            receiver.Activity = new Activity();
+            var stack = new FNStackContainer(canvas, "voiceStack");
+            canvas.RootControl.Add(stack);
+            stack.Frame = canvas.RootControl.Frame;
+            return stack;
+        }
+
         [Fact]
         public void HearingItemOneTapsTheNumberedButton()
         {
@@ -55,14 +70,7 @@ namespace IxlaRel.OpenGL.UI.Tests
             {
                 var canvas = fixture.Canvas;
                 var receiver = canvas.VoiceCommandReceiver;
-                // forget the screens of other tests
-                foreach (var old in receiver.Commands.Select((c) => c.RootControl).Where((c) => c != null).Distinct().ToList())
-                    receiver.Remove(old);
-                receiver.Activity = new Activity();
-
-                var stack = new FNStackContainer(canvas, "voiceStack");
-                canvas.RootControl.Add(stack);
-                stack.Frame = canvas.RootControl.Frame;
+                var stack = ListeningStack();
                 var screen = new FNControl(canvas, "voiceScreen", Rectangle.Empty, Color.White);
                 var button = new FNButton(canvas, "saveButton", "Save") { Frame = new Rectangle(150, 120, 100, 40) };
                 screen.Add(button);
@@ -85,12 +93,7 @@ namespace IxlaRel.OpenGL.UI.Tests
             {
                 var canvas = fixture.Canvas;
                 var receiver = canvas.VoiceCommandReceiver;
-                foreach (var old in receiver.Commands.Select((c) => c.RootControl).Where((c) => c != null).Distinct().ToList())
-                    receiver.Remove(old);
-                receiver.Activity = new Activity();
-                var stack = new FNStackContainer(canvas, "voiceStack");
-                canvas.RootControl.Add(stack);
-                stack.Frame = canvas.RootControl.Frame;
+                var stack = ListeningStack();
                 var screen = new FNControl(canvas, "treeScreen", Rectangle.Empty, Color.White);
                 var tree = new FNTree(canvas, "tree") { Frame = new Rectangle(0, 0, 300, 200) };
                 var fruit = new FNTreeNode("Fruit") { Expanded = true };
