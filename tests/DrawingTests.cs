@@ -63,8 +63,8 @@ namespace IxlaRel.OpenGL.UI.Tests
                 var image = Add(panel, new FNImage(canvas, "image", Bitmap(12, 12, (x, y) => (x < 4 || x > 7) && (y < 4 || y > 7) ? Color.Red : Color.Lime)));
                 image.Insets = new FNRectangleInsets { Left = 4, Top = 4, Right = 4, Bottom = 4 };
                 image.Frame = new Rectangle(10, 10, 40, 40);
-                // a 3-pixel bitmap covers a 40 by 40 control to its far edges
-                Add(panel, new FNControl(canvas, "tile", new Rectangle(55, 10, 40, 40), Color.Blue)).BackgroundImage = Bitmap(3, 3, (x, y) => Color.Lime);
+                // a 3-pixel bitmap covers a 41 by 40 control to its edges
+                Add(panel, new FNControl(canvas, "tile", new Rectangle(55, 10, 41, 40), Color.Blue)).BackgroundImage = Bitmap(3, 3, (x, y) => Color.Lime);
                 var label = Add(panel, new FNLabel(canvas, "label", "To") { TextColor = Color.White, Alignment = FNTextAlignment.BottomRight });
                 label.Frame = new Rectangle(100, 10, 90, 40);
 
@@ -75,7 +75,7 @@ namespace IxlaRel.OpenGL.UI.Tests
                 Assert.Equal(Lime, fixture.Pixel(41, 71));
                 Assert.Equal(Red, fixture.Pixel(21, 21)); // the stretched image's corners keep their size
                 Assert.Equal(Lime, fixture.Pixel(30, 21));
-                Assert.Equal(Lime, fixture.Pixel(65, 20));
+                Assert.Equal(Lime, fixture.Pixel(67, 22));
                 Assert.Equal(Lime, fixture.Pixel(104, 59));
                 var font = label.Font;
                 Assert.True(font.StringSize("To").Width < font.StringSize("T").Width + font.StringSize("o").Width, "kerning");

@@ -101,8 +101,8 @@ namespace IxlaRel.OpenGL.UI.Controls
             arrays.Texture = image;
             if (insets.IsEmpty)
             {
-                var x = (Width - image.Width) / 2f;
-                var y = (Height - image.Height) / 2f;
+                var x = Width / 2 - image.Width / 2f;
+                var y = Height / 2 - image.Height / 2f;
                 AddQuad(x, y, x + image.Width, y + image.Height, 0, 0, 1, 1);
                 return;
             }
