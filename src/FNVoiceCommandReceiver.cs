@@ -426,10 +426,10 @@ namespace IxlaRel.OpenGL.UI
 						// pretend to release a wake lock so display wakes up if sleeping
 						if (powerManager != null)
 						{
-							// Acquiring and at once releasing a ScreenBright|OnAfterRelease lock
-							// turns the screen on without keeping it on. This runs for every
-							// matched command, whatever path handled it.
-							PowerManager.WakeLock wakeLock = powerManager.NewWakeLock(WakeLockFlags.ScreenBright | WakeLockFlags.OnAfterRelease, "FNOGL WL");
+							// Acquiring and at once releasing a ScreenBright|AcquireCausesWakeup|
+							// OnAfterRelease lock turns the screen on without keeping it on. This
+							// runs for every matched command, whatever path handled it.
+							PowerManager.WakeLock wakeLock = powerManager.NewWakeLock(WakeLockFlags.ScreenBright | WakeLockFlags.AcquireCausesWakeup | WakeLockFlags.OnAfterRelease, "FNOGL WL");
 							wakeLock.Acquire();
 							wakeLock.Release();
 							wakeLock.Dispose();

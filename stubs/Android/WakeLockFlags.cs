@@ -8,6 +8,7 @@ namespace Android.OS
     public enum WakeLockFlags
     {
         ScreenBright = 0xa,
+        AcquireCausesWakeup = 0x10000000,
         OnAfterRelease = 0x20000000
     }
 }
