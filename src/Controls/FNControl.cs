@@ -349,6 +349,11 @@ namespace IxlaRel.OpenGL.UI.Controls
                     longPressTimer.Stop();
                     longPressTimer = null;
                 }
+                if (doubleTapTimer != null)
+                {
+                    doubleTapTimer.Stop();
+                    doubleTapTimer = null;
+                }
             }
         
             VirtualView?.Recycle();
