@@ -614,7 +614,7 @@ namespace IxlaRel.OpenGL.UI.Controls
 				
 				// DrawOver runs with location and rotation applied but without zoom and pan, so
 				// overlays stay fixed while the content is zoomed.
-				SetDrawState(childState, useZoomPan:false);
+				control.SetDrawState(childState, useZoomPan:false);
 				control.DrawOver(childState);
 				if (!childState.IsValid) return;
 				
