@@ -792,6 +792,7 @@ namespace IxlaRel.OpenGL.UI.Controls
 					}
 					else
 					{
+						backgroundImage.Dispose();
 						backgroundImage = null;
 					}
 					SetNeedsRefresh();
