@@ -160,26 +160,26 @@ namespace IxlaRel.OpenGL.UI
                 float length = (float)Math.Sqrt(Math.Pow(p2.X - p1.X, 2) + Math.Pow(p2.Y - p1.Y, 2));
                 // Half the width is pushed to each side of the center line; a width of 10 gives 5
                 // on either side.
-                float halfWdth = width / 2;
+                float halfWidth = width / 2;
                 // unit direction, taken before either cap moves a point
                 PointF unit = new PointF((p2.X - p1.X) / length, (p2.Y - p1.Y) / length);
                 if (startCap == FNLineCap.Square)
                 {
                     // Moves the start point back along the line direction by half the width.
-                    p1.X -= unit.X * halfWdth;
-                    p1.Y -= unit.Y * halfWdth;
+                    p1.X -= unit.X * halfWidth;
+                    p1.Y -= unit.Y * halfWidth;
                 }
                 if (endCap == FNLineCap.Square)
                 {
                     // The end is pushed out by exactly half the width.
-                    p2.X += unit.X * halfWdth;
-                    p2.Y += unit.Y * halfWdth;
+                    p2.X += unit.X * halfWidth;
+                    p2.Y += unit.Y * halfWidth;
                 }
 
                 // get elements of normalized normal and multiply by halfWidth
                 PointF nrm = new PointF(p2.Y - p1.Y, p1.X - p2.X);
                 float distance = (float)Math.Sqrt(nrm.X * nrm.X + nrm.Y * nrm.Y);
-                PointF delta = new PointF((nrm.X / distance) * halfWdth, (nrm.Y / distance) * halfWdth);
+                PointF delta = new PointF((nrm.X / distance) * halfWidth, (nrm.Y / distance) * halfWidth);
 
                 // and lines to rectangle
                 uint baseIndex = rectArrays.AddVertex(p1.X + delta.X, p1.Y + delta.Y, color);
@@ -198,7 +198,7 @@ namespace IxlaRel.OpenGL.UI
                     startArrays.Alloc(DefaultEndSteps + 2, 0, DefaultEndSteps + 2, 0);
 
                     // and add to start arrays
-                    AddRoundCap(startArrays, p1, halfWdth);
+                    AddRoundCap(startArrays, p1, halfWidth);
                 }
 
                 // need the end round cap's circle
@@ -209,7 +209,7 @@ namespace IxlaRel.OpenGL.UI
                     endArrays.Alloc(DefaultEndSteps + 2, 0, DefaultEndSteps + 2, 0);
 
                     // and add to end arrays
-                    AddRoundCap(endArrays, p2, halfWdth);
+                    AddRoundCap(endArrays, p2, halfWidth);
                 }
 
                 // now up-to-date

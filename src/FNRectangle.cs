@@ -133,7 +133,7 @@ namespace IxlaRel.OpenGL.UI
             AddCorner(frame.Left, frame.Top, Math.Min(topLeftCornerRadius, max), 1, 1, 180, 1);
         }
 
-        private void AddCorner(int x, int y, int radius, int dx, int dy, int startAngle, int steps = -1)
+        private void AddCorner(int x, int y, int radius, int dx, int dy, int startAngle, int vertexCount = -1)
         {
             if (radius <= 0)
             {
@@ -142,7 +142,7 @@ namespace IxlaRel.OpenGL.UI
             }
             var cx = x + dx * radius;
             var cy = y + dy * radius;
-            var count = steps < 0 ? DefaultCornerSteps + 1 : steps;
+            var count = vertexCount < 0 ? DefaultCornerSteps + 1 : vertexCount;
             for (var ii = 0; ii < count; ii++)
             {
                 var angle = (startAngle + 90.0 * ii / DefaultCornerSteps) * Math.PI / 180;

@@ -230,8 +230,8 @@ namespace IxlaRel.OpenGL.UI
 
                 // rotate the tooptip about its center
                 Point newImageOffset = new Point((int)((double)imageOffset.Y * sin + (double)imageOffset.X * cos), (int)((double)imageOffset.Y * cos - (double)imageOffset.X * sin));
-                Point imageDelt = new Point(newImageOffset.X - imageOffset.X, newImageOffset.Y - imageOffset.Y);
-                Image.Location = new Point(Image.X - imageDelt.X, Image.Y + imageDelt.Y);
+                Point imageDelta = new Point(newImageOffset.X - imageOffset.X, newImageOffset.Y - imageOffset.Y);
+                Image.Location = new Point(Image.X - imageDelta.X, Image.Y + imageDelta.Y);
 
                 // if rotating the title
                 if (view == FNTooltipView.NumberText)
@@ -243,7 +243,7 @@ namespace IxlaRel.OpenGL.UI
                 }
                 else
                 {
-                    TitleLabel.Location = new Point(TitleLabel.X - imageDelt.X, TitleLabel.Y + imageDelt.Y);
+                    TitleLabel.Location = new Point(TitleLabel.X - imageDelta.X, TitleLabel.Y + imageDelta.Y);
                 }
             }
         }

@@ -116,7 +116,7 @@ namespace IxlaRel.OpenGL.UI
 			"take a picture"
 		};
 
-		private Dictionary<string, Keycode> keyboardCommands1 = new Dictionary<string, Keycode>
+		private Dictionary<string, Keycode> okayAndGoKeyboardCommands = new Dictionary<string, Keycode>
 		{
 			{"okay", Keycode.Enter},
 			{FNRes.Str.GoDown, Keycode.DpadDown},
@@ -125,7 +125,7 @@ namespace IxlaRel.OpenGL.UI
 			{FNRes.Str.GoRight, Keycode.DpadRight},
 		};
 
-		private Dictionary<string, Keycode> keyboardCommands2 = new Dictionary<string, Keycode>
+		private Dictionary<string, Keycode> moveKeyboardCommands = new Dictionary<string, Keycode>
 		{
 			{FNRes.Str.MoveDown, Keycode.DpadDown},
 			{FNRes.Str.MoveUp, Keycode.DpadUp},
@@ -616,7 +616,7 @@ namespace IxlaRel.OpenGL.UI
 				RemoveVoiceCommands(keyboardCommandsToRemove);
 				try
 				{
-					foreach (KeyValuePair<string, Keycode> command in keyboardCommands1)
+					foreach (KeyValuePair<string, Keycode> command in okayAndGoKeyboardCommands)
 					{
 						// Each phrase now makes the recognizer send the matching key event (Enter
 						// or a D-pad direction) in place of the broadcast intent.
@@ -626,7 +626,7 @@ namespace IxlaRel.OpenGL.UI
 						if (!result)
 							FNLogger.Error("VCR ERROR: InsertKeycodePhrase failed for {0} - {1}", command.Key, (int)command.Value);
 					}
-					foreach (KeyValuePair<string, Keycode> command in keyboardCommands2)
+					foreach (KeyValuePair<string, Keycode> command in moveKeyboardCommands)
 					{
 						bool result = speechClient.InsertKeycodePhrase(command.Key.ToLower(), (int)command.Value);   // must be lower case
 						if (verbose)
@@ -656,7 +656,7 @@ namespace IxlaRel.OpenGL.UI
 					DumpCommandsShort("RemoveKeyboardCommands start");
 					try
 					{
-						foreach (KeyValuePair<string, Keycode> command in keyboardCommands1)
+						foreach (KeyValuePair<string, Keycode> command in okayAndGoKeyboardCommands)
 						{
 							bool result = speechClient.DeletePhrase(command.Key.ToLower());   // must be lower case
 							if (verbose)
@@ -667,7 +667,7 @@ namespace IxlaRel.OpenGL.UI
 								FNLogger.Error("VCR ERROR: DeletePhrase failed for {0} - {1}", command.Key, (int)command.Value);
 							}
 						}
-						foreach (KeyValuePair<string, Keycode> command in keyboardCommands2)
+						foreach (KeyValuePair<string, Keycode> command in moveKeyboardCommands)
 						{
 							bool result = speechClient.DeletePhrase(command.Key.ToLower());   // must be lower case
 							if (verbose)
@@ -698,20 +698,20 @@ namespace IxlaRel.OpenGL.UI
 				commands.Insert(0, moveRightCommand);
 				if (savedOkCommand != null)
 				{
-					int tag = -1;
+					int rootIndex = -1;
 					for (int index = 0; index < commands.Count; index++)
 					{
 						// The saved OK command goes back in front of the first command of its
 						// own root. If that root has no commands left, the command is dropped.
 						if (commands[index].RootControl == savedOkCommand.RootControl)
 						{
-							tag = index;
+							rootIndex = index;
 							break;
 						}
 					}
-					if (tag != -1)
+					if (rootIndex != -1)
 					{
-						commands.Insert(tag, savedOkCommand);
+						commands.Insert(rootIndex, savedOkCommand);
 					}
 					savedOkCommand = null;
 				}
@@ -776,16 +776,16 @@ namespace IxlaRel.OpenGL.UI
 			{
 				if (control.ShowTooltip)
 				{
-					string number;
+					string itemPhrase;
 					// Tooltip numbers 1 to 99 are written as words from the numbers list, and
 					// anything else falls back to the digits. Both an "item N" phrase and the
 					// title phrase are bound to the control.
 					if (control.Tooltip.Number > 0 && control.Tooltip.Number <= numbers.Count)
-						number = string.Format(FNRes.Str.ItemNumber, numbers[control.Tooltip.Number - 1]);
+						itemPhrase = string.Format(FNRes.Str.ItemNumber, numbers[control.Tooltip.Number - 1]);
 					else
-						number = string.Format(FNRes.Str.ItemNumber, control.Tooltip.Number);
+						itemPhrase = string.Format(FNRes.Str.ItemNumber, control.Tooltip.Number);
 
-					FNVoiceCommand voiceCommand = new FNVoiceCommand(rootControl, control, number, null, null);
+					FNVoiceCommand voiceCommand = new FNVoiceCommand(rootControl, control, itemPhrase, null, null);
 					voiceCommands.Add(voiceCommand);
 
 					// The list being built holds the whole root's commands so far, so a title

@@ -2521,11 +2521,11 @@ namespace IxlaRel.OpenGL.UI.Controls
 				{
 					// In C#, % keeps the sign of the operand, so -90 % 360 is -90 and the loop
 					// turns it into 270. Number-only view never rotates.
-					var top = canvas.TooltipView != FNTooltipView.Number ? control.Tooltip.Rotation%360.0f : 0.0f;
-					while (top < 0.0f) top += 360.0f;
-					var imageRotation = top;
+					var tooltipRotation = canvas.TooltipView != FNTooltipView.Number ? control.Tooltip.Rotation%360.0f : 0.0f;
+					while (tooltipRotation < 0.0f) tooltipRotation += 360.0f;
+					var imageRotation = tooltipRotation;
 					if (control.Tooltip.Direction == FNTooltipDirection.Left) imageRotation += 180.0f;
-					var textRotation = top;
+					var textRotation = tooltipRotation;
 					// Text that would face between 90 and 270 degrees is turned a further 180 so
 					// it never reads upside down. For example, 180 becomes 360.
 					if (textRotation > 90.0f && textRotation <= 270.0f) textRotation += 180.0f;

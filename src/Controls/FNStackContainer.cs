@@ -832,16 +832,16 @@ namespace IxlaRel.OpenGL.UI.Controls
 			if (control != null)
 			{
 				leftControls.Clear();
-				foreach (FNControl control2 in control.ContainerInfo.LeftControls)
+				foreach (FNControl leftControl in control.ContainerInfo.LeftControls)
 				{
-					titleBar.Add(control2);
-					leftControls.Add(control2);
+					titleBar.Add(leftControl);
+					leftControls.Add(leftControl);
 				}
 				rightControls.Clear();
-				foreach (FNControl control2 in control.ContainerInfo.RightControls)
+				foreach (FNControl rightControl in control.ContainerInfo.RightControls)
 				{
-					titleBar.Add(control2);
-					rightControls.Add(control2);
+					titleBar.Add(rightControl);
+					rightControls.Add(rightControl);
 				}
 			}
 			NumberTooltips(firstTooltip);
@@ -892,35 +892,35 @@ namespace IxlaRel.OpenGL.UI.Controls
 				if (backButton.Visible)
 					backButton.Tooltip.Number = next++;
 
-				foreach (FNControl control2 in control.ContainerInfo.LeftControls)
+				foreach (FNControl leftControl in control.ContainerInfo.LeftControls)
 				{
-					if (!control2.Visible)
+					if (!leftControl.Visible)
 						continue;
-					control2.Tooltip.Number = next++;
-					if (control2.ShowTooltip && string.IsNullOrEmpty(control2.Tooltip.Title))
+					leftControl.Tooltip.Number = next++;
+					if (leftControl.ShowTooltip && string.IsNullOrEmpty(leftControl.Tooltip.Title))
 					{
-						FNButton button = control2 as FNButton;
+						FNButton button = leftControl as FNButton;
 						// A tooltip without a title falls back to the button's title, then to the
 						// control's name.
-						control2.Tooltip.Title = (button != null && !string.IsNullOrEmpty(button.Title)) ? button.Title : control2.Name;
+						leftControl.Tooltip.Title = (button != null && !string.IsNullOrEmpty(button.Title)) ? button.Title : leftControl.Name;
 					}
-					control2.Tooltip.Position = FNTooltipPosition.TopAfter;
+					leftControl.Tooltip.Position = FNTooltipPosition.TopAfter;
 				}
 
 				// Right controls are numbered from the end of the list, so numbers rise from left
 				// to right on screen, matching the left controls.
 				for (int i = control.ContainerInfo.RightControls.Count - 1; i >= 0; --i)
 				{
-					FNControl control2 = control.ContainerInfo.RightControls[i];
-					if (!control2.Visible)
+					FNControl rightControl = control.ContainerInfo.RightControls[i];
+					if (!rightControl.Visible)
 						continue;
-					control2.Tooltip.Number = next++;
-					if (control2.ShowTooltip && string.IsNullOrEmpty(control2.Tooltip.Title))
+					rightControl.Tooltip.Number = next++;
+					if (rightControl.ShowTooltip && string.IsNullOrEmpty(rightControl.Tooltip.Title))
 					{
-						FNButton button = control2 as FNButton;
-						control2.Tooltip.Title = (button != null && !string.IsNullOrEmpty(button.Title)) ? button.Title : control2.Name;
+						FNButton button = rightControl as FNButton;
+						rightControl.Tooltip.Title = (button != null && !string.IsNullOrEmpty(button.Title)) ? button.Title : rightControl.Name;
 					}
-					control2.Tooltip.Position = FNTooltipPosition.TopBefore;
+					rightControl.Tooltip.Position = FNTooltipPosition.TopBefore;
 				}
 			}
 

@@ -163,7 +163,7 @@ namespace IxlaRel.OpenGL.UI.Controls
         /// </summary>
         private Size SetRowControls(FNTreeNode node, Point loc, ref int numRows)
         {
-            Size loadedSize = Size.Empty;
+            Size subtreeSize = Size.Empty;
 
             // set row node
             if (node != rootNode)
@@ -184,8 +184,8 @@ namespace IxlaRel.OpenGL.UI.Controls
 
                 loc.Y += DefaultHeight;
 
-                loadedSize.Width = NodeWidth(node);
-                loadedSize.Height = DefaultHeight;
+                subtreeSize.Width = NodeWidth(node);
+                subtreeSize.Height = DefaultHeight;
 
                 visibleNodes.Add(node);
             }
@@ -202,33 +202,33 @@ namespace IxlaRel.OpenGL.UI.Controls
                     if (child.Visible)
                     {
                         Size childSize = SetRowControls(child, loc, ref numRows);
-                        loadedSize.Height += childSize.Height;
-                        if (childSize.Width + indent > loadedSize.Width)
+                        subtreeSize.Height += childSize.Height;
+                        if (childSize.Width + indent > subtreeSize.Width)
                         {
-                            loadedSize.Width = childSize.Width + indent;
+                            subtreeSize.Width = childSize.Width + indent;
                         }
                         loc.Y += childSize.Height;
                     }
                 }
             }
 
-            return loadedSize;
+            return subtreeSize;
         }
 
         private int NodeWidth(FNTreeNode node)
         {
             // Width is measured with the first pool row's font, so the pool must have at least one
             // row before any layout.
-            int textWidth = DefaultCollapsedIcon.Width + rows[0].TextWidth(node.Text) + DefaultSpacing * 3;
+            int width = DefaultCollapsedIcon.Width + rows[0].TextWidth(node.Text) + DefaultSpacing * 3;
             if (node.Icon != null)
             {
-                textWidth += node.Icon.Width + DefaultSpacing;
+                width += node.Icon.Width + DefaultSpacing;
             }
             if (IsCheckable)
             {
-                textWidth += rows[0].CheckboxWidth() + DefaultSpacing;
+                width += rows[0].CheckboxWidth() + DefaultSpacing;
             }
-            return textWidth;
+            return width;
         }
 
         private void HandleScrollbarPositionChanged(object sender, EventArgs e)
