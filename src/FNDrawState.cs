@@ -1,6 +1,5 @@
 using System;
 using System.Drawing;
-using OpenTK;
 using IxlaRel.OpenGL.UI.Controls;
 
 namespace IxlaRel.OpenGL.UI
@@ -27,7 +26,7 @@ namespace IxlaRel.OpenGL.UI
         public FNDrawState(FNCanvas canvas)
         {
             Zoom = 1;
-            Scissor = new Rectangle(Point.Empty, ((GameViewBase)canvas).Size);
+            Scissor = new Rectangle(Point.Empty, canvas.Size);
             UnderModal = canvas.ModalControl != null && canvas.ModalControl.Visible;
         }
 

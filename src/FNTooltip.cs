@@ -229,14 +229,14 @@ namespace IxlaRel.OpenGL.UI
                 double cos = Math.Cos(radianAngle);
 
                 // rotate the tooptip about its center
-                Point newImageOffset = new Point((int)((double)imageOffset.Y * sin + (double)imageOffset.X * cos), (int)((double)imageOffset.Y * cos - (double)imageOffset.X * sin));
+                Point newImageOffset = new Point((int)(imageOffset.Y * sin + imageOffset.X * cos), (int)(imageOffset.Y * cos - imageOffset.X * sin));
                 Point imageDelta = new Point(newImageOffset.X - imageOffset.X, newImageOffset.Y - imageOffset.Y);
                 Image.Location = new Point(Image.X - imageDelta.X, Image.Y + imageDelta.Y);
 
                 // if rotating the title
                 if (view == FNTooltipView.NumberText)
                 {
-                    Point newTitleOffset = new Point((int)((double)titleCenter.Y * sin + (double)titleCenter.X * cos), (int)((double)titleCenter.Y * cos - (double)titleCenter.X * sin));
+                    Point newTitleOffset = new Point((int)(titleCenter.Y * sin + titleCenter.X * cos), (int)(titleCenter.Y * cos - titleCenter.X * sin));
                     // The title is placed from its own turned offset so it follows the rotation
                     // around the image.
                     TitleLabel.Center = new Point(Image.Center.X - newTitleOffset.X, Image.Center.Y + newTitleOffset.Y);

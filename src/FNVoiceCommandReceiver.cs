@@ -1079,8 +1079,7 @@ namespace IxlaRel.OpenGL.UI
 
 		private void HandleScrollTimer(object sender, EventArgs e)
 		{
-			FNKeyInput keyInput = new FNKeyInput(scrollKeyCode, FNKeyModifiers.None);
-			canvas.HandleKeyInput(keyInput);
+			canvas.HandleKeyInput(new FNKeyInput(scrollKeyCode, FNKeyModifiers.None));
 		}
 		#endregion
 

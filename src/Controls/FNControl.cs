@@ -452,9 +452,8 @@ namespace IxlaRel.OpenGL.UI.Controls
 			// OpenGL scissor coordinates start at the bottom-left, while control coordinates start
 			// at the top-left. For a view 800 high, a scissor at Y=100 with height 200 becomes GL
 			// y=500.
-			if (canvas != null) y = ((GameViewBase)canvas).Size.Height - scissor.Y - scissor.Height;
-			var r = new Rectangle(scissor.X, y, scissor.Width, scissor.Height);
-			GL.Scissor(r.X, r.Y, r.Width, r.Height);
+			if (canvas != null) y = canvas.Size.Height - scissor.Y - scissor.Height;
+			GL.Scissor(scissor.X, y, scissor.Width, scissor.Height);
 		}
 		
 		/// <summary>
@@ -467,7 +466,7 @@ namespace IxlaRel.OpenGL.UI.Controls
 		{
 			SetScissor(ref drawState.Scissor);
 			
-			var m = Matrix4.CreateTranslation((float)drawState.Location.X, (float)drawState.Location.Y, 0);
+			var m = Matrix4.CreateTranslation(drawState.Location.X, drawState.Location.Y, 0);
 			
 			// apply rotation
 			if (drawState.Rotation != 0.0f)
@@ -476,9 +475,9 @@ namespace IxlaRel.OpenGL.UI.Controls
 				// translation pushed onto the left runs first. A vertex is moved by minus half the
 				// size, rotated, moved back and then placed at the draw location, so the control
 				// turns about its own centre. For a 200x100 control that centre is (100,50).
-				m = Matrix4.CreateTranslation((float)(Width/2), (float)(Height/2), 0)*m;
+				m = Matrix4.CreateTranslation(Width/2, Height/2, 0)*m;
 				m = Matrix4.CreateRotationZ((float)Math.PI / 180.0f * drawState.Rotation)*m;
-				m = Matrix4.CreateTranslation((float)(-Width/2), (float)(-Height/2), 0)*m;
+				m = Matrix4.CreateTranslation(-Width/2, -Height/2, 0)*m;
 			}
 			
 			// draw the background
@@ -490,9 +489,9 @@ namespace IxlaRel.OpenGL.UI.Controls
 				// Zoom is applied about the control's centre in the same inside-out order. At zoom
 				// 2 a 200-wide control keeps its centre at x=100 and its edges move to -100 and
 				// 300.
-				m = Matrix4.CreateTranslation((float)(Width/2), (float)(Height/2), 0)*m;
+				m = Matrix4.CreateTranslation(Width/2, Height/2, 0)*m;
 				m = Matrix4.Scale(drawState.Zoom, drawState.Zoom, 1.0f)*m;
-				m = Matrix4.CreateTranslation((float)(-Width/2), (float)(-Height/2), 0)*m;
+				m = Matrix4.CreateTranslation(-Width/2, -Height/2, 0)*m;
 			}
 			
 			// apply pan
@@ -503,7 +502,7 @@ namespace IxlaRel.OpenGL.UI.Controls
 					// Pan is the innermost transform, so it is in unzoomed units and is scaled by
 					// the zoom afterwards. A pan of 10 at zoom 2 shifts the drawing by 20 pixels
 					// on screen.
-					m = Matrix4.CreateTranslation((float)pan.Width, (float)pan.Height, 0)*m;
+					m = Matrix4.CreateTranslation(pan.Width, pan.Height, 0)*m;
 				}
 			}
 			
@@ -2056,7 +2055,7 @@ namespace IxlaRel.OpenGL.UI.Controls
 		/// <returns>Reference to this control's FNScrollArea "parent".</returns>
 		public FNScrollArea GetTopScrollArea()
 		{
-			var scrollArea = (FNScrollArea)null;
+			FNScrollArea scrollArea = null;
 			// The parent's result is preferred, so this returns the outermost FNScrollArea in the
 			// chain, which may be this control.
 			if (parent != null) scrollArea = parent.GetTopScrollArea();
@@ -2283,7 +2282,7 @@ namespace IxlaRel.OpenGL.UI.Controls
 				if (getCanvasScreenOrigin == null) getCanvasScreenOrigin = GetCanvasScreenOrigin;
 				return (Point)canvas.Invoke(getCanvasScreenOrigin, null);
 			}
-			return ((GameViewBase)canvas).PointToScreen(((GameViewBase)canvas).Location);
+			return canvas.PointToScreen(canvas.Location);
 		}
 		
 		/// <summary>

@@ -86,7 +86,7 @@ namespace IxlaRel.OpenGL.UI.Controls
         /// </summary>
         public void SetIcons(FNBitmap icon, FNBitmap selectedIcon = null, FNBitmap disabledIcon = null)
         {
-            this.icon = (icon == null ? null : icon);
+            this.icon = icon;
             this.selectedIcon = selectedIcon ?? this.icon;
             this.disabledIcon = disabledIcon ?? this.icon;
         }
