@@ -178,7 +178,7 @@ namespace IxlaRel.OpenGL.UI.Tests
                 inArea.Tooltip.Position = FNTooltipPosition.Before | FNTooltipPosition.Below;
                 Show(FNTooltipView.Number);
 
-                // over the later cover; left of the area (fault 10) but not below it
+                // over the later cover; left of the area but not below it
                 Assert.Equal(Gold, fixture.Draw(12, 12));
                 Assert.Equal(Gold, fixture.Pixel(80, 158));
                 Assert.Equal(Color.FromArgb(255, 0, 0, 0), fixture.Pixel(80, 163));
@@ -205,7 +205,7 @@ namespace IxlaRel.OpenGL.UI.Tests
             {
                 var tooltip = new FNControl(fixture.Canvas, "control").Tooltip;
                 tooltip.Title = "Save";
-                // fault 9: the display title falls back to the title, and clearing it shows the title again
+                // the display title falls back to the title, and clearing it shows the title again
                 Assert.Equal("Save", tooltip.DisplayTitle);
                 tooltip.DisplayTitle = "Keep";
                 tooltip.Title = "Store";

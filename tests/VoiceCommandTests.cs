@@ -164,7 +164,7 @@ namespace IxlaRel.OpenGL.UI.Tests
                 receiver.AddKeyboardCommands();
                 Hear("go up");
                 Hear("okay");
-                Assert.Equal(66, VuzixSpeechClient.Current.LastKeycode);   // Enter
+                Assert.Equal((int)Android.Views.Keycode.Enter, VuzixSpeechClient.Current.LastKeycode);
                 Assert.Empty(keys);
                 Assert.Equal(0, oks);
                 receiver.RemoveKeyboardCommands();
